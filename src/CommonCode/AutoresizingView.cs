@@ -1,0 +1,22 @@
+using ui;
+using HtmlAgilityPack;
+using ui;
+
+namespace CommonCode
+{
+	/// <summary>
+	/// A view with no underlying implementation, since the base constructor is given null.
+	/// </summary>
+	public class AutoresizingView : ui.View
+	{
+		public AutoresizingView():base(null)
+		{
+		}
+
+		public	new static  AutoresizingView alloc()
+		{
+			AutoresizingView	r = new AutoresizingView();
+			return r;
+		}
+	}
+}

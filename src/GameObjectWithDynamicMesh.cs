@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares empty Start and Update, so attaching it adds no behaviour.
+/// </summary>
+public class GameObjectWithDynamicMesh : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+
+	// Update is called once per frame
+	void Update () {
+
+	}
+}

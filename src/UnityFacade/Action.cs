@@ -1,0 +1,8 @@
+namespace UnityFacade
+{
+	/// <summary>
+	/// Inside UnityFacade this delegate takes precedence over System.Action, so View.AddClickAction
+	/// takes this type.
+	/// </summary>
+	public delegate void Action();
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityFacade;
+using UIData;
+
+namespace ui
+{	
+	public class TextField : View {
+		
+		public ImageView image;
+		public TextField() : base ()
+		{
+						
+		}	
+		
+		public static TextField alloc(Dictionary<string,UIData.UIProperty> properties = null)
+		{		TextField v = new TextField(){ properties=properties };
+			Debug.LogWarning("creating textfield");
+			return v;
+		}
+		
+		/// <summary>
+		/// The engine view comes from View's own init. The background, text and alignment are then
+		/// applied on top.
+		/// </summary>
+		public override View initWithFrame(Frame _frame)
+		{		
+			TextField s = (TextField)base.initWithFrame(_frame);
+			
+			if(s != null)
+			{
+				UIData.UIImage uii = s.getProperty("normalBackgroundImage") as UIData.UIImage;
+				if(uii != null)
+				{
+					// The same image is applied twice, once here and once through
+					// setBackgroundImage. Both calls end at the same engine view.
+					_internalView._setBackgroundImage(uii.value);
+				}
+				
+				if(uii != null)
+				{
+					s.setBackgroundImage(uii.value);
+				}
+				else
+				{
+					Debug.LogError("Error no background image was set for textfield");
+				}				
+				
+				if(s == null)Debug.Log("ERROR SELF IS NULL");
+				
+				_internalView._setText( getTitle() );
+				_internalView.setColor(1,1,1,0);
+				_internalView._setTextAlignment("center");
+				
+			}
+			return s;
+		}
+		
+		public string getTitle()
+		{	
+			// Returns an empty string when "title" is missing or is not a UINormalTitle.
+			if(!properties.ContainsKey("title")){
+				return String.Empty;
+			}
+			
+			try
+			{ 
+				return String.Empty + (properties["title"]as UIData.UINormalTitle).value;
+			}
+			catch(Exception e)
+			{
+				e.ToString();
+			}			
+			return String.Empty;
+		}	
+		
+		public void setBackgroundImage(string value)
+		{			
+			_internalView._setBackgroundImage(value);		
+		}
+	}
+}
