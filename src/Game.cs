@@ -116,6 +116,8 @@ public class Game : MonoBehaviour
 
 
 	public MoniiFacade monii;
+	// Prices script folder on the server, ending in "/".
+	public string pricesServerAddress = "http://ksserver.example/app/ks.public/";
 	private bool fetchingContinentPrices = false;
 	private bool highscoreImproved = false;
 	
@@ -442,8 +444,7 @@ public class Game : MonoBehaviour
 		}
 		else {
 			fetchingContinentPrices = true;
-			String serverAddress = "http://ksserver.example/app/ks.public/";
-			string url = (proVersion) ? serverAddress + "FetchContinentPricesPro.php" : serverAddress + "FetchContinentPrices.php";
+			string url = (proVersion) ? pricesServerAddress + "FetchContinentPricesPro.php" : pricesServerAddress + "FetchContinentPrices.php";
 			WWW www = new WWW(url);
 			
 			yield return www;

@@ -30,7 +30,7 @@ public class Rez {
    // Get the real-world device vector from a 480x320 coordinate, that
    // would lie inside the borderless rectangle returned by 
    // Rez.RectCoveringCanvas().
-   public static Vector2 Vector2From480x320(float xoff, float yoff, bool alignLeft, bool alignTop, bool addBorder)
+   public static Vector2 Vector2From480x320(float xoff, float yoff, bool alignLeft, bool alignTop = true, bool addBorder = true)
    {
       float xs = alignLeft ? 1 : -1;
       float ys = alignTop ? 1 : -1;
@@ -94,7 +94,7 @@ public class Rez {
 	
    // Get a rect for a 480x320 coordinate. Takes a symmetrical vertical border 
    // if device ratio is not equal to 3:2.
-	public static Rect RectFrom480x320Bordered(float xoff, float yoff, float width, float height, bool alignLeft, bool alignTop) {
+	public static Rect RectFrom480x320Bordered(float xoff, float yoff, float width, float height, bool alignLeft = true, bool alignTop = true) {
       return RectFrom480x320Advanced (xoff, yoff, width, height, alignLeft, alignTop, 1, true);
 	}
 

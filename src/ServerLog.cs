@@ -19,7 +19,7 @@ public class ServerLog : MonoBehaviour
 	private string platformName;
 	
 	// URL to PHP script on server.
-	private string serverAddress = "http://metrics.example/app/ks.public/metrics2";
+	public string serverAddress = "http://metrics.example/app/ks.public/metrics2";
 	  
 	private bool useLocalhostInEditor;
 	

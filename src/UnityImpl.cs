@@ -10,7 +10,6 @@ using UIData;
 using UnityFacade;
 using ui;
 
-using Timing;
 
 public class UnityImpl : MonoBehaviour, UnityFacade.Unity
 {
@@ -26,7 +25,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
 
     public AtlasLoader atlas;
 
-    private Dictionary<string, View> viewsById = new Dictionary<string, View>();
+    private Dictionary<string, UnityFacade.View> viewsById = new Dictionary<string, UnityFacade.View>();
     public List<ShapeEventHandler> eventHandlers = new List<ShapeEventHandler>();
 
     public Transform rootTransform;
@@ -123,13 +122,13 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
     /**
      * Creates an instance of the specified view type.
      */
-    public UnityFacade.View createView(string type, string id, string name, int tag, View superView, Dictionary<string, UIProperty> properties)
+    public UnityFacade.View createView(string type, string id, string name, int tag, UnityFacade.View superView, Dictionary<string, UIProperty> properties)
     {
         if (drawMode == UIDrawMode.Shape)
         {
             GameObject shapeObject = new GameObject("Shape");
-            shapeObject.AddComponent<Shape>();
-            Shape shapeComponent = shapeObject.GetComponent<Shape>();
+            shapeObject.AddComponent<ViewImpl>();
+            ViewImpl shapeComponent = shapeObject.GetComponent<ViewImpl>();
             shapeComponent.viewId = id;
             shapeComponent.viewType = type;
             shapeComponent.unityImpl = this;
@@ -258,7 +257,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
     {
     }
 
-    public View getViewById(string id)
+    public UnityFacade.View getViewById(string id)
     {
         if (viewsById.ContainsKey(id) == false)
         {
@@ -577,7 +576,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
         return viewsById.ContainsKey(id);
     }
 
-    public Image loadImage(string fileName)
+    public UnityFacade.Image loadImage(string fileName)
     {
         return new ImageImpl()._load(fileName);
     }

@@ -501,7 +501,7 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
     }
 	
     
-    public void SetBackgroundTint(Color c)
+    public void SetBackgroundTint(UnityEngine.Color c)
     {
         // hasBackgroundImage is never cleared, so once an image is set, setColor has no effect.
         if (this.hasBackgroundImage) return; //return to prevent resetting the background color if it contains an image.
@@ -560,13 +560,13 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
 		}
 	}
 	
-	public View getImpl() {
+	public UnityFacade.View getImpl() {
 		return this;
 	}
 	
 	public void AddClickAction(UnityFacade.Action _action)
 	{
-		View _view = this.getImpl();
+		UnityFacade.View _view = this.getImpl();
 
         ViewImpl _viewImpl = (ViewImpl)_view;
         NewGUIComponent _component = _viewImpl.newGuiComponent;

@@ -2,8 +2,6 @@ using System.Xml;
 using System.Collections.Generic;
 using UIData;
 
-using BehaviorComposition;
-using CrossPlatform_Templates;
 
 using ui;
 

@@ -1,6 +1,5 @@
 using System;
 using UIData;
-using BehaviorSet;
 
 namespace UnityFacade
 {

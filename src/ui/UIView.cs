@@ -6,7 +6,6 @@ using UnityFacade;
 using UnityEngine;
 
 using UIData;
-using UAnimation;
 
 public class View : Shape,UnityFacade.View
 {
@@ -142,7 +141,7 @@ public class View : Shape,UnityFacade.View
 
         try {
 
-            _internalView = Unity.createView(ViewTypes.View, Unity.getValidViewId("v"), getValidViewName("View") ,0,null, null);
+            _internalView = global::Unity.createView(ViewTypes.View, global::Unity.getValidViewId("v"), getValidViewName("View") ,0,null, null);
 
             _internalView.setSize(_frame.size.width, _frame.size.height);
             _internalView.setPosition(_frame.origin.x, _frame.origin.y);
@@ -556,7 +555,7 @@ public class Window : View {
             string name = "Window";
             UseWarning.use(name);
 
-            _internalView = Unity.createView(ViewTypes.View, Unity.getValidViewId("w"), getValidViewName("Window"), 0,null, null);
+            _internalView = global::Unity.createView(ViewTypes.View, global::Unity.getValidViewId("w"), getValidViewName("Window"), 0,null, null);
 
             _internalView.setSize(_frame.size.width , _frame.size.height);
             _internalView.setPosition (_frame.origin.x, _frame.origin.y);
