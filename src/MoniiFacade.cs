@@ -82,7 +82,7 @@ public class MoniiFacade : MonoBehaviour {
       token = tokenResult.data;
       info  = userResult.data;
       stats = userStatsResult.data;
-      callback (Monii.ErrorType.None);
+      callback (Monii.ErrorType.OK);
    }
 
    public void CatalogueProducts(System.Action<Monii.ErrorType> callback)
@@ -112,7 +112,7 @@ public class MoniiFacade : MonoBehaviour {
 
       // Store results
       products = productsResult.data;
-      callback (Monii.ErrorType.None);
+      callback (Monii.ErrorType.OK);
    }
 
    public void PurchaseProduct(string productId, System.Action<Monii.ErrorType> callback)

@@ -203,7 +203,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
         if (type == ViewTypes.ImageView && properties != null) {
             UIProperty imageProperty = properties.ContainsKey("image") ? properties["image"] : null;
             if (imageProperty != null) {
-                newViewImpl.SetBackgroundTint(Color.white);
+                newViewImpl.SetBackgroundTint(UnityEngine.Color.white);
                 string imagePath = convertResourcesNameToLoadablePath((imageProperty as UIImage).value);
                 newViewImpl.getImpl()._setBackgroundImage(imagePath);
             }
@@ -243,7 +243,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
                 Debug.LogError("Error retriving color"+ex);
               }
 
-              newViewImpl.SetBackgroundTint(new Color(red, green, blue, alpha));
+              newViewImpl.SetBackgroundTint(new UnityEngine.Color(red, green, blue, alpha));
            } catch (Exception ex) {
               Debug.LogError("Error setting background color : " + ex);
            }
@@ -345,7 +345,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
     #region Duplicate Code
     public string getDataPath()
     {
-        string path = Path.GetDirectoryName(Application.dataPath + "/Resources");
+        string path = Path.GetDirectoryName(UnityEngine.Application.dataPath + "/Resources");
         return path;
     }
     private string StripToResourcesPath(string path) {
@@ -500,7 +500,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
             resourcePath = resourcePath.Replace(Path.DirectorySeparatorChar + resourceFilename, string.Empty);
         }
 
-        var dataPath = Path.GetDirectoryName(Application.dataPath + Path.DirectorySeparatorChar + "Resources");
+        var dataPath = Path.GetDirectoryName(UnityEngine.Application.dataPath + Path.DirectorySeparatorChar + "Resources");
         string[] files = Directory.GetFiles(dataPath, resourceFilenameForMatching + "." + resourceFilenameExt, SearchOption.AllDirectories);
         string loadableFilename = null; 
         foreach (var file in files)  {
@@ -533,7 +533,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
     
     public bool fileExists(string file, string extHint)
     {
-        if(Application.isEditor == false) {
+        if(UnityEngine.Application.isEditor == false) {
             return true;
         }
         string loadablePath = convertResourcesNameToLoadablePath(file, extHint);

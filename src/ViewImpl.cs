@@ -111,7 +111,7 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
 
 
 	public void setColor(float r, float g, float b, float a) {
-        SetBackgroundTint(new Color(r, g, b, a));
+        SetBackgroundTint(new UnityEngine.Color(r, g, b, a));
 	}
     
     
@@ -476,7 +476,7 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
                 // The white tint must be applied before hasBackgroundImage turns true, because
                 // SetBackgroundTint ignores calls after that. For a second image the tint is
                 // therefore not reapplied.
-                this.SetBackgroundTint(new Color(1f, 1f, 1f, 1f));
+                this.SetBackgroundTint(new UnityEngine.Color(1f, 1f, 1f, 1f));
 
                 this.hasBackgroundImage = true;
             }
@@ -494,7 +494,7 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
             ImageImpl imgImpl = (ImageImpl)image.getImpl();
             BackgroundImage = image.fileName();
             rectMesh.LoadResourceSprite(imgImpl._tex, image.fileName());
-            this.SetBackgroundTint(new Color(1f, 1f, 1f, 1f));
+            this.SetBackgroundTint(new UnityEngine.Color(1f, 1f, 1f, 1f));
             this.hasBackgroundImage = true;
         }
 

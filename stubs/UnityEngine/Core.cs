@@ -229,9 +229,10 @@ namespace UnityEngine
 		public static GameObject NewPrefab(string name) { return new GameObject(name, true); }
 		public static IEnumerable<GameObject> Objects { get { return objects.Where(g => g); } }
 
-		/// <summary>Starts with a clean slate: no objects, time 0.</summary>
+		/// <summary>Ends the running game, as quitting does (every object destroyed), and starts a clean slate at time 0.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject g in objects.ToList()) if (g && g.transform.parent == null) DestroyNow(g);
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); ticking.Clear();
 			pendingLevel = null;
 			LevelLoaded = null;
@@ -312,13 +313,13 @@ namespace UnityEngine
 			if (!obj) return;
 			if (obj is GameObject go)
 			{
+				go.transform.parent = null;
 				foreach (Transform t in go.transform.AllChildren().Reverse().ToList())
 				{
-					foreach (Component c in t.gameObject.components.ToList()) DestroyNow(c);
-					t.gameObject.destroyed = true;
+					foreach (Component c in t.gameObject.components.Skip(1).ToList()) DestroyNow(c);
+					t.destroyed = t.gameObject.destroyed = true;
 					objects.Remove(t.gameObject);
 				}
-				go.transform.parent = null;
 				return;
 			}
 			if (obj is Component comp)

@@ -9,6 +9,7 @@ using System.IO.Compression;
 namespace UnityEngine
 {
 	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8, repaint = 7 }
@@ -29,6 +30,7 @@ namespace UnityEngine
 			this.height = height;
 			pixels = new Color[width * height];
 		}
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		internal static Texture2D FromPng(byte[] data)
 		{
 			var t = new Texture2D(0, 0);
@@ -150,6 +152,7 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5;
 		public float fieldOfView { get; set; } = 60;
+		public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
 		public float depth { get; set; }
 		public Color backgroundColor { get; set; }
 		float Aspect { get { return (float)Screen.width / Screen.height; } }

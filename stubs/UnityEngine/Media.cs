@@ -32,6 +32,7 @@ namespace UnityEngine
 		public float length { get { return clipValue.length; } }
 		public float normalizedTime { get { return length == 0 ? 0 : time / length; } set { time = value * length; } }
 		public float normalizedSpeed { get { return length == 0 ? 0 : speed / length; } set { speed = value * length; } }
+		public static implicit operator bool(AnimationState state) { return (object)state != null; }
 
 		internal void Advance(float dt)
 		{

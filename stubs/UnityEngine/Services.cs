@@ -8,6 +8,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
+	public class UnityException : Exception
+	{
+		public UnityException(string message) : base(message) { }
+	}
+
 	public enum RuntimePlatform { OSXEditor, WindowsEditor, LinuxEditor, IPhonePlayer, Android }
 
 	public static class Application

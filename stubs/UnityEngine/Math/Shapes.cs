@@ -11,7 +11,7 @@ namespace UnityEngine
 
 		// Setting xMin moves the left edge and keeps xMax where it was.
 		public float xMin { get { return x; } set { float xMax0 = xMax; x = value; width = xMax0 - x; } }
-		public float xMax { get { return x + width; } }
+		public float xMax { get { return x + width; } set { width = value - x; } }
 		public float yMin { get { return y; } }
 		public float yMax { get { return y + height; } }
 		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
