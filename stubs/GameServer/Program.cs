@@ -9,6 +9,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 
@@ -138,9 +139,11 @@ static class Program
 		if (args.Length % 2 != 0) { Console.Error.WriteLine("option " + args[^1] + " needs a value"); return 2; }
 		var stop = new ManualResetEventSlim();
 		using var server = new GameServer(port, prices, log);
-		server.Start();
-		Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-		AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
+		try { server.Start(); }
+		catch (HttpListenerException e) { Console.Error.WriteLine("cannot listen on " + server.BaseUrl + ": " + e.Message); return 1; }
+		// SIGTERM / SIGINT end the wait, so the listener closes before the process leaves.
+		using var term = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stop.Set(); });
+		using var intr = PosixSignalRegistration.Create(PosixSignal.SIGINT, c => { c.Cancel = true; stop.Set(); });
 		Console.WriteLine("GameServer stand-in listening on " + server.BaseUrl + " (prices " + Path.GetFullPath(prices) + ", log " + server.LogFile + ")");
 		stop.Wait();
 		return 0;
