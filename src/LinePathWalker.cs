@@ -62,9 +62,8 @@ public class LinePathWalker:PlayerControl.Walker {
     LineSnakePath path = paths[pathIndex];
     LinePath.LineNode[] nodes = path.GetLineNodes();
     int length = nodes.Length;
-    // Scaled by length+1 while the end is reached at length-1, so the walk ends once pathAlpha
-    // reaches (n-1)/(n+1) and not at 1.
-    float totalAlpha = (length+1) * pathAlpha;
+    // Scaled by length-1, the index of the last node, so the walk ends when pathAlpha reaches 1.
+    float totalAlpha = (length-1) * pathAlpha;
     int nodeIndex = (int) Mathf.Floor(totalAlpha);
     float nodeAlpha = totalAlpha % 1;
     if(nodeIndex >= nodes.Length-1) {

@@ -17,9 +17,10 @@ public class SceneSelector : MonoBehaviour, NewGUIInputListener
 	public void OnSingleRelease( NewGUIInputController input )
 	{
 		Vector2 touchPosition = inputController.GetCurrentTouchPosition();
-		// A touch exactly at half the screen height counts as bottom. On a 1080-pixel-high screen,
-		// y 540 loads bottomHalfSceneName and y 541 loads topHalfSceneName.
-		bool didTouchTopHalf = touchPosition.y > Screen.height / 2f;
+		// The touch is measured from the top in the controller's units, where half the screen height
+		// is (0.5 - inputY) / inputHeight. A touch exactly there counts as bottom. On a 1080-pixel-high
+		// screen, 540 pixels from the bottom loads bottomHalfSceneName and 541 loads topHalfSceneName.
+		bool didTouchTopHalf = touchPosition.y < (0.5f - inputController.inputY) / inputController.inputHeight;
 		if (didTouchTopHalf)
 		{
 			Debug.Log("topHalfSceneName");
