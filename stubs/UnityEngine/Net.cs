@@ -32,7 +32,8 @@ namespace UnityEngine
 			}
 			catch (Exception e) { return ("", e.InnerException?.Message ?? e.Message); }
 		}
-		public bool isDone { get { return request.IsCompleted; } }
+		/// <summary>The request is answered within the frame that asks (loopback only), so runs are the same each time.</summary>
+		public bool isDone { get { return request.Wait(client.Timeout); } }
 		public string error { get { return isDone ? request.Result.error : null; } }
 		public string text { get { return isDone ? request.Result.text : ""; } }
 		public void Dispose() { }
