@@ -24,11 +24,13 @@ namespace Host
 			Height = int.Parse(p[1], CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>src/, the folder that holds Resources/, found above the program's folder.</summary>
-		public static string FindDataPath()
+		/// <summary>src/, the folder that holds Resources/, found above the program's folder, or above the caller's source
+		/// file for a build kept elsewhere (--artifacts-path).</summary>
+		public static string FindDataPath([System.Runtime.CompilerServices.CallerFilePath] string caller = "")
 		{
-			for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-				if (File.Exists(Path.Combine(dir.FullName, "src", "Assembly-CSharp.csproj"))) return Path.Combine(dir.FullName, "src");
+			foreach (string start in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(caller) ?? "." })
+				for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+					if (File.Exists(Path.Combine(dir.FullName, "src", "Assembly-CSharp.csproj"))) return Path.Combine(dir.FullName, "src");
 			return Directory.GetCurrentDirectory();
 		}
 	}
@@ -75,7 +77,7 @@ namespace Host
 			}
 		}
 
-		/// <summary>Runs one command: wait S, tap X Y, press X Y, move X Y, release, key [NAME], screen, prefs.</summary>
+		/// <summary>Runs one command: wait S, tap X Y, press X Y, move X Y, release, key [NAME], screen, prefs, friend ID NAME BOARD SCORE, seed N.</summary>
 		public void Execute(string line)
 		{
 			string[] p = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -108,6 +110,16 @@ namespace Host
 				case "screen":
 					output.WriteLine("[screen] " + Application.loadedLevelName + " at " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s");
 					foreach (string d in Summary(GUI.LastFrame)) output.WriteLine("  " + d);
+					break;
+				case "friend":
+					// A Game Center friend and their best score on a leaderboard, read at the game's next leaderboard update.
+					var social = (UnityEngine.SocialPlatforms.GameCenterStandIn)Social.Active;
+					social.AddFriend(p[1], p[2]);
+					social.AddScore(p[3], p[1], long.Parse(p[4], CultureInfo.InvariantCulture));
+					break;
+				case "seed":
+					// Replays the game's random draws (creatures, their moves, quests) from here on.
+					UnityEngine.Random.InitState((int)Arg(1));
 					break;
 				case "prefs":
 					output.WriteLine("[prefs]");

@@ -24,7 +24,7 @@ namespace Host
 			builders["LevelSelect"] = o => BuildLevelSelect();
 			builders["Story"] = o => Make<StoryScreen>("Story", s => s.pictures = Art.Textures("story", 4));
 			builders["Intro"] = o => Make<IntroductionScreen>("Intro", s => s.pictures = Art.Textures("intro", 3));
-			builders["Stats"] = o => Make<StatsMenu>("Stats", s => s.portraits = Art.Textures("portrait", 15));
+			builders["Stats"] = o => { MenuLoop(); Make<StatsMenu>("Stats", s => s.portraits = Art.Textures("portrait", 15)); };
 			builders["ScrollingCredits"] = o => Make<ScrollingCreditsScreen>("ScrollingCredits");
 			builders["BlackScene"] = o => Make<BlackScene>("BlackScene");
 			for (int i = 0; i < Continents.Length; i++)
@@ -88,8 +88,14 @@ namespace Host
 				if (options.Server != null) g.pricesServerAddress = options.Server.TrimEnd('/') + "/";
 			});
 			Make<ServerLog>("ServerLog", s => { if (options.Server != null) s.serverAddress = options.Server.TrimEnd('/') + "/metrics2"; });
-			Make<MenuBackLoop>("MenuBackLoop", m => m.loopSound.loop = true);
+			MenuLoop();
 			Make<DeviceFeatures>("DeviceFeatures");
+		}
+
+		/// <summary>The menu music; each menu scene that plays it holds one, and a copy over a running loop destroys itself.</summary>
+		static void MenuLoop()
+		{
+			Make<MenuBackLoop>("MenuBackLoop", m => m.loopSound.loop = true);
 		}
 
 		static ShopOverlay Shop()
@@ -99,12 +105,14 @@ namespace Host
 
 		static void BuildMainMenu()
 		{
+			MenuLoop();
 			ShopOverlay shop = Shop();
 			Make<MainMenu>("MainMenu", m => m.shop = shop);
 		}
 
 		static void BuildLevelSelect()
 		{
+			MenuLoop();
 			ShopOverlay shop = Shop();
 			SpiderInfoOverlay info = Make<SpiderInfoOverlay>("SpiderInfoOverlay", s => { s.enabled = false; s.shop = shop; });
 			RatingOverlay ratings = Make<RatingOverlay>("RatingOverlay", r =>
@@ -120,7 +128,7 @@ namespace Host
 				l.info = info;
 				l.preview = preview;
 				l.ratings = ratings;
-				l.starsTextures = Art.Textures("stars", 6);
+				l.starsTextures = Art.Textures("stars", RatingOverlay.starsPerRow);
 				l.worldTourBadges = Art.Textures("worldTourBadge", 5);
 				for (int i = 0; i < l.difficultyFontColors.Length; i++) l.difficultyFontColors[i] = Color.white;
 			});

@@ -497,8 +497,7 @@ public class LevelSelector : MenuScreen {
 		// The music fades out over the first quarter of the scene fade and the rest is given to
 		// loading.
 		float fadeOutDuration = sceneFadeOutDuration / 4f;
-		float loadDuration = sceneFadeOutDuration - fadeOutDuration;
-		Game.CurrentMenuLoop.FadeLoop(fadeOutDuration, loadDuration);
+		Game.CurrentMenuLoop.FadeLoop(0f, fadeOutDuration);
 		ServerLog.LogFadeToLevel(levelId);
 	}
 	

@@ -44,7 +44,11 @@ namespace UnityEngine
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			if (typeof(GameObject).IsAssignableFrom(type)) return Engine.objects.Where(g => g && g.activeInHierarchy).ToArray();
-			return Engine.objects.Where(g => g && g.activeInHierarchy).SelectMany(g => g.components).Where(c => c && type.IsInstanceOfType(c)).ToArray();
+			Object[] found = Engine.objects.Where(g => g && g.activeInHierarchy).SelectMany(g => g.components).Where(c => c && type.IsInstanceOfType(c)).ToArray();
+			// As in Unity, the array's element type is the type asked for (so "as T[]" works).
+			Array typed = Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return (Object[])typed;
 		}
 	}
 
@@ -249,13 +253,7 @@ namespace UnityEngine
 		public static void Step(float deltaTime)
 		{
 			Time.Advance(deltaTime);
-			foreach (Behaviour b in Live<Behaviour>())
-				if (!b.started && b.awoken && b.enabled)
-				{
-					b.started = true;
-					object r = Call(b, "Start");
-					if (r is IEnumerator e && b is MonoBehaviour mb) StartCoroutine(mb, e);
-				}
+			StartPending();
 			foreach (Behaviour b in Live<Behaviour>()) if (b.started && b.enabled && b) Call(b, "Update");
 			foreach (var inv in invokes.Where(i => i.time <= Time.time).ToList())
 			{
@@ -264,12 +262,25 @@ namespace UnityEngine
 			}
 			foreach (Coroutine c in coroutines.ToList()) if (coroutines.Contains(c)) Advance(c, false);
 			foreach (ITicking t in ticking.ToList()) if (((Component)t) && ((Component)t).gameObject.activeInHierarchy) t.Tick(deltaTime);
+			// As in Unity, behaviours enabled or instantiated during the frame start before it ends.
+			StartPending();
 			foreach (Behaviour b in Live<Behaviour>()) if (b.started && b.enabled && b) Call(b, "LateUpdate");
 			GUI.BeginFrame();
 			foreach (Behaviour b in Live<Behaviour>()) if (b.started && b.enabled && b && b is MonoBehaviour) { GUI.BeginOnGUI(); Call(b, "OnGUI"); }
 			Input.EndFrame();
 			foreach (var d in destroyQueue.Where(d => d.time <= Time.time).ToList()) { destroyQueue.Remove(d); DestroyNow(d.obj); }
 			TakeLevelLoad();
+		}
+
+		static void StartPending()
+		{
+			foreach (Behaviour b in Live<Behaviour>())
+				if (!b.started && b.awoken && b.enabled)
+				{
+					b.started = true;
+					object r = Call(b, "Start");
+					if (r is IEnumerator e && b is MonoBehaviour mb) StartCoroutine(mb, e);
+				}
 		}
 
 		static void TakeLevelLoad()
@@ -456,6 +467,7 @@ namespace UnityEngine
 					if (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || t.Assembly == typeof(Engine).Assembly))
 						f.SetValue(to, Remap(f.GetValue(from), map));
 			if (from is Behaviour b) ((Behaviour)to).enabled = b.enabled;
+			if (from is Animation anim) ((Animation)to).CopyStates(anim);
 		}
 
 		static object Remap(object value, Dictionary<Object, Object> map)

@@ -33,6 +33,7 @@ namespace UnityEngine
 		public float normalizedTime { get { return length == 0 ? 0 : time / length; } set { time = value * length; } }
 		public float normalizedSpeed { get { return length == 0 ? 0 : speed / length; } set { speed = value * length; } }
 		public static implicit operator bool(AnimationState state) { return (object)state != null; }
+		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 
 		internal void Advance(float dt)
 		{
@@ -63,6 +64,8 @@ namespace UnityEngine
 			states.RemoveAll(s => s.name == newName);
 			states.Add(new AnimationState { name = newName, clipValue = clip, wrapMode = clip.wrapMode });
 		}
+		/// <summary>Instantiate: the copy gets states of its own for the same clips.</summary>
+		internal void CopyStates(Animation from) { states.Clear(); states.AddRange(from.states.Select(s => s.Copy())); }
 		public bool isPlaying { get { return states.Any(s => s.enabled); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 

@@ -73,6 +73,9 @@ namespace UnityEngine
 	{
 		internal static System.Random Generator = new System.Random();
 
+		/// <summary>Starts the sequence over from a seed, so a run can be replayed.</summary>
+		public static void InitState(int seed) { Generator = new System.Random(seed); }
+
 		public static int Range(int min, int max)
 		{
 			if (min == max) return min;
