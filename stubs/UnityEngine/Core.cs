@@ -267,6 +267,7 @@ namespace UnityEngine
 			foreach (Behaviour b in Live<Behaviour>()) if (b.started && b.enabled && b) Call(b, "LateUpdate");
 			GUI.BeginFrame();
 			foreach (Behaviour b in Live<Behaviour>()) if (b.started && b.enabled && b && b is MonoBehaviour) { GUI.BeginOnGUI(); Call(b, "OnGUI"); }
+			GUI.EndFrame();
 			Input.EndFrame();
 			foreach (var d in destroyQueue.Where(d => d.time <= Time.time).ToList()) { destroyQueue.Remove(d); DestroyNow(d.obj); }
 			TakeLevelLoad();

@@ -205,14 +205,15 @@ namespace UnityEngine
 	public static class GUI
 	{
 		static List<GUIDraw> building = new List<GUIDraw>();
-		/// <summary>The draws of the last complete frame.</summary>
+		/// <summary>The draws of the last complete frame's OnGUI calls.</summary>
 		public static IReadOnlyList<GUIDraw> LastFrame { get; private set; } = new List<GUIDraw>();
 		public static Color color { get; set; } = Color.white;
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		public static int depth { get; set; }
 
 		internal static void Reset() { building = new List<GUIDraw>(); LastFrame = building; }
-		internal static void BeginFrame() { LastFrame = building; building = new List<GUIDraw>(); Event.current = new Event(); }
+		internal static void BeginFrame() { building = new List<GUIDraw>(); Event.current = new Event(); }
+		internal static void EndFrame() { LastFrame = building; }
 		internal static void BeginOnGUI() { color = Color.white; matrix = Matrix4x4.identity; depth = 0; }
 		/// <summary>The draws recorded so far in this frame's OnGUI calls.</summary>
 		public static IReadOnlyList<GUIDraw> ThisFrame { get { return building; } }
