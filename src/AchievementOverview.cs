@@ -102,7 +102,7 @@ public class AchievementOverview : ViewController, TableViewDelegate, TableViewD
         }
 
         cell.desc.setText(desc);
-        cell.progress.setText(data.percentComplete.ToString() + "%");
+        cell.progress.setText(data.percentComplete.ToString("G7") + "%");
         cell.progress.setTextAlignment("right");
         cell.setColor(0, 0, 0, 0);
     }

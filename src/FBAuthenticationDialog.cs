@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Content view of the login dialog; its fields are filled from FBAuthDialogContent.xib.
 /// </summary>
-public class FBAuthDialogContent : ui.View
+public class FBAuthDialogContent : TableViewCell
 {
     public Label name;
     public Label desc;
@@ -15,7 +15,7 @@ public class FBAuthDialogContent : ui.View
     public ImageView icon;
     public Button loginButton;
 
-    public FBAuthDialogContent() : base(null)
+    public FBAuthDialogContent() : base()
     {
     }
 

@@ -148,8 +148,8 @@ namespace CommonCode {
         }
 
         public ui.TableViewCell cellForRow(TableView tableView, int row) {            
-            // Each call creates a new view, and nothing is reused between rows.
-            UnityFacade.View cellView = Unity.createView(UnityFacade.ViewTypes.View, Unity.getValidViewId("tvc"), "tvc", 0, null, null);
+            // Each call creates a new cell, and nothing is reused between rows.
+            ui.TableViewCell cellView = (ui.TableViewCell)ui.TableViewCell.alloc(null).initWithFrame(ui.Frame.make(0, 0, 300, 44));
             cellView.setSize(300, 44);
             // Failures here are only logged, and the cell is still returned.
             try {
@@ -159,9 +159,7 @@ namespace CommonCode {
                 Debug.Log(ex.ToString());
             }
 
-            // createView has to return a ui.TableViewCell, or this cast throws
-            // InvalidCastException.
-            return (ui.TableViewCell)cellView;
+            return cellView;
         }
         
         #endregion

@@ -197,29 +197,30 @@ namespace UIData {
 		}
 
 		/// <summary>
-		/// Format is "#RRGGBB:alpha". For example, "#FF8000:0.5" gives r 255, g 128, b 0, a 0.5.
+		/// Format is "#RRGGBB" with an optional ":alpha". For example, "#FF8000:0.5" gives r 1, g
+		/// 128/255, b 0, a 0.5.
 		/// </summary>
 		public string value = string.Empty;
 
 /// <summary>
-/// r, g and b range from 0 to 255, not 0 to 1.
+/// r, g and b range from 0 to 1.
 /// </summary>
 public float r {
 			get {
 				byte[] col=getHexColor();
-				return col[0];
+				return col[0] / 255f;
 			}
 		}
 		public float g {
 			get {
 				byte[] col=getHexColor();
-				return col[1];
+				return col[1] / 255f;
 			}
 		}
 		public float b {
 			get {
 				byte[] col=getHexColor();
-				return col[2];
+				return col[2] / 255f;
 			}
 		}
 		public float a {
@@ -228,26 +229,13 @@ public float r {
 			}
 		}
 		public string getHexColorAsString() {
-			// Without a ':' the colour falls back to "000000", even when value holds hex digits.
-			string hexValue="000000";
-
-			
-			if (value.Contains(":")) {			
-				string[] vals = value.Split(':');
-				hexValue=vals[0].Trim('#');
-			}
+			string hexValue=value.Split(':')[0].Trim('#');
 			
 			return hexValue;
 		}
 		
 		public byte[] getHexColor() {
-			string hexValue="000000";
-
-			
-			if (value.Contains(":")) {			
-				string[] vals = value.Split(':');
-				hexValue=vals[0].Trim('#');
-			}
+			string hexValue=value.Split(':')[0].Trim('#');
 			
 			return StringToByteArrayFastest(hexValue);
 		}	

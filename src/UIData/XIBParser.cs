@@ -208,7 +208,7 @@ namespace UIData
 			view.obj = "IBUIWindow";
 			view.name = getObjectName(xml.Attributes["id"].Value);
 			view.id = xml.Attributes["id"].Value;
-			view.subviews = getSubviews(xml);
+			view.subviews = parseUIView(xml).subviews;
 			view.properties = getProperties(xml);
 			// enumProperties takes a UIView by ref, so the typed view goes through a base-typed
 			// local. Frame, alpha and interaction are set on the same instance.
@@ -1215,7 +1215,7 @@ namespace UIData
 				e.ToString();
 				// Any text that is still not valid base64 after padding returns this fixed string
 				// instead of throwing.
-				return "#255255255";
+				return "#FFFFFF";
 			}
 			
 			switch (key) 
@@ -1223,12 +1223,11 @@ namespace UIData
 			case "NSRGB":
 				//Get the rgb
 				string[] _color = System.Text.Encoding.UTF8.GetString(color).Split(' ');
-				string red = ((UInt16)(float.Parse(_color[0]) * 255)).ToString();
-				string green = ((UInt16)(float.Parse(_color[1]) * 255)).ToString();
-				string blue = ((UInt16)(float.Parse(_color[2]) * 255)).ToString();
-				// Values below 10 get a leading zero, but values of 10 and above are written as
-				// two or three decimal digits, not hex. For example, 255/127/0 becomes
-				// "#25512700".
+				string red = ((UInt16)(float.Parse(_color[0]) * 255)).ToString("X2");
+				string green = ((UInt16)(float.Parse(_color[1]) * 255)).ToString("X2");
+				string blue = ((UInt16)(float.Parse(_color[2]) * 255)).ToString("X2");
+				// Each channel is written as two hex digits. For example, 255/127/0 becomes
+				// "#FF7F00".
 				colorString = "#"+(red.Length < 2 ? "0"+red : red) + ""+ (green.Length < 2 ? "0"+green : green)+ ""+ (blue.Length < 2 ? "0"+blue : blue) + "";
 				// A fourth number is taken as alpha and appended after a colon.
 				if (_color.Length == 4) {
@@ -1247,9 +1246,9 @@ namespace UIData
 				
 				// The CMYK-to-RGB step is 1 - min(1, c*(1-k)+k), scaled to 255. For example, c=0.5
 				// and k=0.2 gives 1 - 0.6 = 0.4, which becomes 102.
-				red = ((UInt16)( (1 - Math.Min(1, cyan * (1 - black) + black)) * 255)).ToString();
-				green = ((UInt16)( (1 - Math.Min(1, magenta * (1 - black) + black)) * 255)).ToString();
-				blue = ((UInt16)( (1 - Math.Min(1, yellow * (1 - black) + black)) * 255)).ToString();
+				red = ((UInt16)( (1 - Math.Min(1, cyan * (1 - black) + black)) * 255)).ToString("X2");
+				green = ((UInt16)( (1 - Math.Min(1, magenta * (1 - black) + black)) * 255)).ToString("X2");
+				blue = ((UInt16)( (1 - Math.Min(1, yellow * (1 - black) + black)) * 255)).ToString("X2");
 				colorString = "#"+(red.Length < 2 ? "0"+red : red) + ""+ (green.Length < 2 ? "0"+green : green)+ ""+ (blue.Length < 2 ? "0"+blue : blue)+"";
 				if (_color.Length == 5) {
 					colorString = colorString+":"+float.Parse(_color[4]);
@@ -1258,7 +1257,7 @@ namespace UIData
 
 			case "NSWhite":
 				_color = System.Text.Encoding.UTF8.GetString(color).Split(' ');
-				red = ((UInt16)(float.Parse(_color[0]) * 255)).ToString();
+				red = ((UInt16)(float.Parse(_color[0]) * 255)).ToString("X2");
 
 				// A grey is written by repeating the single white level for red, green and blue.
 				colorString = "#"+(red.Length < 2 ? "0"+red : red) + ""+ (red.Length < 2 ? "0"+red : red)+ ""+ (red.Length < 2 ? "0"+red : red)+ "";

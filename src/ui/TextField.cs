@@ -59,14 +59,16 @@ namespace ui
 		
 		public string getTitle()
 		{	
-			// Returns an empty string when "title" is missing or is not a UINormalTitle.
-			if(!properties.ContainsKey("title")){
+			// Returns an empty string when "textfield" is missing or is not a UIValue. The parser
+			// wraps the text in single quotes, which are taken off.
+			if(!properties.ContainsKey("textfield")){
 				return String.Empty;
 			}
 			
 			try
 			{ 
-				return String.Empty + (properties["title"]as UIData.UINormalTitle).value;
+				string text = (properties["textfield"]as UIData.UIValue).value;
+				return text.Substring(1, text.Length - 2);
 			}
 			catch(Exception e)
 			{

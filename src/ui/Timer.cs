@@ -57,7 +57,7 @@ namespace ui
 				{
 					// Overshoot is carried over. With interval 1 and count -0.2, the next count is
 					// 0.8. A frame longer than the interval still fires only once.
-					_count=(interval + _count*-1.0f); // subtract the "extra" time.
+					_count=(interval + _count); // subtract the "extra" time.
 				}
 				else
 				{
