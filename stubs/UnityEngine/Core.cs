@@ -14,7 +14,8 @@ namespace UnityEngine
 		static int nextId;
 		internal bool destroyed;
 		readonly int id = ++nextId;
-		public string name { get; set; }
+		string nameValue;
+		public virtual string name { get { return nameValue; } set { nameValue = value; } }
 
 		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -91,7 +92,6 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
-			c.name = name;
 			components.Add(c);
 			return c;
 		}
@@ -129,6 +129,8 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		public GameObject gameObject { get; internal set; }
+		/// <summary>As in Unity, a component's name is its object's name.</summary>
+		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public Transform transform { get { return gameObject.transform; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
