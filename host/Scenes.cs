@@ -57,6 +57,7 @@ namespace Host
 			Art.Fill(c);
 			set?.Invoke(c);
 			if (parent == null) pending.Add(go);
+			else go.SetActive(true);
 			return c;
 		}
 

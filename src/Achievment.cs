@@ -363,8 +363,7 @@ public class TreasuresTotalAchievement : Achievement {
 	//--------------------------------------------------------------------------
 	public override float ComputeRatio()
 	{
-        // Not clamped, unlike the other counters, so finishing more quests than number gives a
-        // ratio above 1.
-        return (float)TreasureQuests.GetQuestsCompletedTotal() / (float)number;
+        // Capped at 1, like the other counters, so quests beyond number change nothing.
+        return Mathf.Clamp01((float)TreasureQuests.GetQuestsCompletedTotal() / (float)number);
 	}
 };

@@ -102,9 +102,8 @@ public class CoinWaterfall {
 			var scaledYPos = Mathf.Lerp(area.yMin, area.yMax + scaledHeight, progress);
 			var xPos = Mathf.Lerp(area.xMin, area.xMax, coinXPositions[i]);
 			var slideIndex = Mathf.FloorToInt(coinTexes.Length * rotationOffset);
-			// Repeat is taken over Length - 1, so the last texture is never chosen, and a single
-			// texture makes the modulus zero.
-			slideIndex = Mathf.FloorToInt(Mathf.Repeat(slideIndex, coinTexes.Length - 1));
+			// Repeat is taken over Length, so every texture is chosen in turn.
+			slideIndex = Mathf.FloorToInt(Mathf.Repeat(slideIndex, coinTexes.Length));
 			var coinTex = coinTexes[slideIndex];
 			DrawCoin(coinTex, xPos, scaledYPos, scaledWidth, scaledHeight, 0);
 		}

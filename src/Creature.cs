@@ -297,6 +297,7 @@ public abstract class Creature : MonoBehaviour
 
 		UpdateAttackDuration();
 		SimulateBehaviour();
+		SimulateAggravation();
 
 		if(WaitForStateScared())
 			return;

@@ -54,7 +54,7 @@ public class EncounterControl : MonoBehaviour
 			if(edge == e)
 				continue;
 			
-			if(IsValidSuccessor(edge, e) == false)
+			if(IsValidSuccessor(e, edge) == false)
 				continue;
 			
 			if(debug)

@@ -400,7 +400,6 @@ public class OverlayScreen : MenuScreen
 		
 		snakeIconTimer += Time.deltaTime;
 		
-		sceneFadeOutTimer += Time.deltaTime;
 		exitDialogFadeInTimer += Time.deltaTime;
 		
 		overlayFadeInTimer += Time.deltaTime;
