@@ -116,7 +116,7 @@ namespace UnityEngine
 		{
 			return transform.AllChildren().Where(t => includeInactive || t.gameObject.activeInHierarchy).SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
 		}
-		public void SendMessage(string methodName) { foreach (Component c in components.ToArray()) if (c is MonoBehaviour) Engine.Send(c, methodName); }
+		public void SendMessage(string methodName) { foreach (Component c in components.ToArray()) if (c is MonoBehaviour) Engine.Call(c, methodName); }
 
 		public static GameObject Find(string name)
 		{
@@ -158,7 +158,7 @@ namespace UnityEngine
 			{
 				if (enabledValue == value) return;
 				enabledValue = value;
-				if (awoken && gameObject.activeInHierarchy) Engine.Send(this, value ? "OnEnable" : "OnDisable");
+				if (awoken && gameObject.activeInHierarchy) Engine.Call(this, value ? "OnEnable" : "OnDisable");
 			}
 		}
 		internal bool awoken, started;
@@ -256,7 +256,7 @@ namespace UnityEngine
 		{
 			Time.Advance(deltaTime);
 			StartPending();
-			foreach (Behaviour b in Live<Behaviour>()) if (b.started && b.enabled && b) Call(b, "Update");
+			foreach (Behaviour b in Live()) if (b.started && b.enabled && b) Call(b, "Update");
 			foreach (var inv in invokes.Where(i => i.time <= Time.time).ToList())
 			{
 				invokes.Remove(inv);
@@ -266,9 +266,9 @@ namespace UnityEngine
 			foreach (ITicking t in ticking.ToList()) if (((Component)t) && ((Component)t).gameObject.activeInHierarchy) t.Tick(deltaTime);
 			// As in Unity, behaviours enabled or instantiated during the frame start before it ends.
 			StartPending();
-			foreach (Behaviour b in Live<Behaviour>()) if (b.started && b.enabled && b) Call(b, "LateUpdate");
+			foreach (Behaviour b in Live()) if (b.started && b.enabled && b) Call(b, "LateUpdate");
 			GUI.BeginFrame();
-			foreach (Behaviour b in Live<Behaviour>()) if (b.started && b.enabled && b && b is MonoBehaviour) { GUI.BeginOnGUI(); Call(b, "OnGUI"); }
+			foreach (Behaviour b in Live()) if (b.started && b.enabled && b && b is MonoBehaviour) { GUI.BeginOnGUI(); Call(b, "OnGUI"); }
 			GUI.EndFrame();
 			Input.EndFrame();
 			foreach (var d in destroyQueue.Where(d => d.time <= Time.time).ToList()) { destroyQueue.Remove(d); DestroyNow(d.obj); }
@@ -277,7 +277,7 @@ namespace UnityEngine
 
 		static void StartPending()
 		{
-			foreach (Behaviour b in Live<Behaviour>())
+			foreach (Behaviour b in Live())
 				if (!b.started && b.awoken && b.enabled)
 				{
 					b.started = true;
@@ -298,11 +298,11 @@ namespace UnityEngine
 				Application.loadedLevel = Math.Max(0, SceneNames.IndexOf(level));
 				LevelLoaded?.Invoke(level);
 				SceneBuilder?.Invoke(level);
-				foreach (Behaviour b in Live<Behaviour>()) if (b.gameObject.keep) Call(b, "OnLevelWasLoaded", Application.loadedLevel);
+				foreach (Behaviour b in Live()) if (b.gameObject.keep) Call(b, "OnLevelWasLoaded", Application.loadedLevel);
 			}
 		}
 
-		static List<Behaviour> Live<T>() where T : Behaviour
+		static List<Behaviour> Live()
 		{
 			return objects.Where(g => g && g.activeInHierarchy).SelectMany(g => g.components.ToList()).OfType<Behaviour>().Where(b => b).ToList();
 		}
@@ -374,7 +374,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		internal static void Send(Component target, string method) { Call(target, method); }
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
