@@ -144,13 +144,10 @@ public class NewGUIRectMesh : NewGUIMesh {
     }
 
     /// <summary>
-    /// In the OnGUI draw mode the same quads are drawn as GUI textures, so the draws match the
-    /// meshes.
+    /// In the OnGUI draw mode UnityImpl draws the same quads as GUI textures, view by view in render
+    /// order, so the draws match the meshes.
     /// </summary>
-    void OnGUI() {
-        if (UnityImpl.drawMode != UIDrawMode.OnGUI || Event.current.type != EventType.Repaint) {
-            return;
-        }
+    public void DrawOnGUI() {
         DrawQuads(spriteQuads, spriteTexture != null ? spriteTexture : WhiteTexture(), SpriteColor());
         if (font != null) {
             DrawQuads(glyphQuads, font.PageTexture, TextColor());

@@ -7,7 +7,7 @@ using UnityFacade;
 /// The engine view of a ui.TableView. Rows are stacked from the top by the delegate's heights on a
 /// NewGUIDraggable that scrolls inside this view's clipped bounds. A row's cell comes from the data
 /// source the first time the row comes into view and is kept for that row by the ui.TableView
-/// wrapper; cells are shown and hidden, with willDisplayCellAtIndex and cellHidden, as their rows
+/// wrapper until reloadData; cells are shown and hidden, with willDisplayCellAtIndex and cellHidden, as their rows
 /// scroll in and out of view. The scroll value is how far the rows are scrolled up, in points.
 /// </summary>
 public class TableViewImpl : ViewImpl, UnityFacade.TableView {
@@ -91,13 +91,18 @@ public class TableViewImpl : ViewImpl, UnityFacade.TableView {
 	}
 
 	/// <summary>
-	/// Hides the shown rows, asks the data source for the count and the delegate for each height
-	/// (44 without a delegate), and shows the rows now in view.
+	/// Hides the shown rows and drops every cell, asks the data source for the count and the
+	/// delegate for each height (44 without a delegate), and shows the rows now in view, with cells
+	/// from the data source again.
 	/// </summary>
 	public void reloadData() {
 		foreach (int row in new List<int>(shownRows)) {
 			ShowRow(row, false);
 		}
+		foreach (UnityFacade.View cell in Wrapper().cachedCells.Values) {
+			cell.removeFromSuperview();
+		}
+		Wrapper().cachedCells.Clear();
 		int count = dataSource != null ? dataSource.numberOfCells(this) : 0;
 		rowTops = new List<float>() { 0 };
 		for (int row = 0; row < count; row++) {

@@ -253,8 +253,27 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
         return newViewImpl;
     }
 
+    void OnGUI()
+    {
+        if (drawMode == UIDrawMode.OnGUI && Event.current.type == EventType.Repaint)
+            iterateOnGUIDrawing();
+    }
+
+    /// <summary>
+    /// Draws each root's views in their render order, where NewGUICameraSetup fits the layout on the
+    /// screen: the mapping that the input controller takes back for touches.
+    /// </summary>
     void iterateOnGUIDrawing()
     {
+        if (input != null)
+            GUI.matrix = Matrix4x4.TRS(new Vector3(input.inputX * UnityEngine.Screen.width, input.inputY * UnityEngine.Screen.height, 0), Quaternion.identity,
+                new Vector3(input.inputWidth * UnityEngine.Screen.width, input.inputHeight * UnityEngine.Screen.height, 1));
+        foreach (UnityFacade.View view in viewsById.Values)
+        {
+            ViewImpl impl = view as ViewImpl;
+            if (impl != null && impl.isRoot())
+                impl.DrawOnGUIRecursively();
+        }
     }
 
     public UnityFacade.View getViewById(string id)

@@ -309,6 +309,17 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
 		}
 	}
 	
+	/// <summary>
+	/// Draws in the order that UpdateRenderOrderRecursively gives: this view under its subviews, and
+	/// each subview under the ones after it.
+	/// </summary>
+	public void DrawOnGUIRecursively()
+	{
+		this.newGuiComponent.GetComponent<NewGUIRectMesh>().DrawOnGUI();
+		foreach (ViewImpl impl in this.subviews)
+			impl.DrawOnGUIRecursively();
+	}
+	
 	public virtual void addSubview(UnityFacade.View subview, bool _updateHierachy = true) 
 	{
 		// The destroyed check runs first but tolerates null, which the next check logs.

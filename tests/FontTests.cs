@@ -70,6 +70,9 @@ namespace Tests
 				image.setBackgroundImage("caught10.png");
 				var icon = (ui.ImageView)ui.ImageView.alloc().initWithFrame(ui.Frame.make(0, 200, 64, 64));
 				Mesh(icon).LoadResourceSprite("UI/icon");
+				ui.Window window = ui.Window.GetRoot();
+				window.addSubview(label);
+				window.addSubview(image);
 				h.Run("wait 0.1");
 
 				// Two glyphs of the host's placeholder font (advance 8, 2 below the line's top) from the label's corner.

@@ -67,6 +67,39 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AchievementsAreDrawnInRenderOrderWhereTheCameraFitsTheLayoutUnderTheBanner()
+		{
+			using (var h = new Harness())
+			{
+				h.Launch();
+				UnityEngine.Screen.width = 960;
+				UnityEngine.Screen.height = 640;
+				UnityEngine.Application.LoadLevel("Achievements");
+				h.Run("wait 0.1");
+				Object.FindObjectOfType<AchievementDisplay>().QueueItem("First", "One", new Texture2D(48, 48) { name = "badge" }, 0);
+				h.Run("wait 2");
+				List<GUIDraw> draws = GUI.LastFrame.ToList();
+				int firstRow = draws.FindIndex(d => d.texture == "AchievementCellBack");
+				// The window's and the table's backgrounds lie under the rows; the banner (GUI.depth -1) over everything.
+				Assert.InRange(draws.FindLastIndex(d => d.rect.width == 960 && d.rect.height >= 552), 0, firstRow - 1);
+				Assert.True(draws.FindIndex(d => d.texture == "badge") > draws.FindLastIndex(d => d.texture == "FontPage"));
+				Assert.Contains(draws, d => d.texture == "SharedExitButton" && d.rect.Equals(new Rect(872, 0, 88, 88)));
+				h.Run("tap 916 596", "wait 1");
+				Assert.Equal("Stats", h.Scenes.Last());
+			}
+		}
+
+		[Fact]
+		public void ImageNamedFindsAnImageByItsNameWithOrWithoutTheExtension()
+		{
+			using (var h = AtAchievements())
+			{
+				Assert.Equal("UI/Images/AchievementCellBack", ui.Image.imageNamed("AchievementCellBack.png").fileName());
+				Assert.Equal("UI/Images/AchievementCellBack", ui.Image.imageNamed("AchievementCellBack").fileName());
+			}
+		}
+
+		[Fact]
 		public void LoadXibBuildsTheTreeSetsOutletsAndColoursAndGivesAPlaceholderForAMissingFile()
 		{
 			using (var h = AtAchievements())
@@ -112,6 +145,16 @@ namespace Tests
 				Assert.Equal(35 * 44 - 392, table.getScrollValue(), 2);
 				Assert.IsType<ui.TableViewCell>(table.getCellAtRow(34));
 				Assert.True(Impl(table.getCellAtRow(34)).isVisible());
+
+				// Close takes the shop and its window off the screen; the next showShop builds it again.
+				Rect close = Impl(shop.closeButton).newGuiComponent.AbsoluteBounds();
+				h.Run("tap " + close.center.x + " " + (320 - close.center.y), "wait 0.1");
+				Assert.False(Impl(ShopSystem.rootWindow).isVisible());
+				Assert.True(Impl(shop.view).IsDestroyed());
+				ShopSystem.showShop();
+				Assert.NotSame(shop, ShopSystem.shopViewController);
+				Assert.True(Impl(ShopSystem.rootWindow).isVisible());
+				Assert.DoesNotContain("AchievementView allready created ", h.Lines);
 			}
 		}
 
@@ -153,13 +196,19 @@ namespace Tests
 		{
 			using (var h = AtAchievements())
 			{
-				var indicator = ActivityIndicatorView.alloc().initWithFrame(Frame.make(0, 0, 20, 20));
+				var indicator = (ActivityIndicatorView)ActivityIndicatorView.alloc().initWithFrame(Frame.make(0, 0, 20, 20));
 				Assert.Equal("UI/Images/UIActivityIndicatorViewStyleGraySmall_0", Impl(indicator).BackgroundImage);
 				for (int tick = 1; tick <= 17; tick++)
 				{
 					h.Run("wait 0.1");
 					Assert.Equal("UI/Images/UIActivityIndicatorViewStyleGraySmall_" + (tick - 1) % 16, Impl(indicator).BackgroundImage);
 				}
+				indicator.stopAnimating();
+				h.Run("wait 0.3");
+				Assert.Equal("UI/Images/UIActivityIndicatorViewStyleGraySmall_0", Impl(indicator).BackgroundImage);
+				indicator.startAnimating();
+				h.Run("wait 0.1");
+				Assert.Equal("UI/Images/UIActivityIndicatorViewStyleGraySmall_1", Impl(indicator).BackgroundImage);
 			}
 		}
 
@@ -202,8 +251,9 @@ namespace Tests
 		class Rows : UnityFacade.TableViewDataSource, UnityFacade.TableViewDelegate
 		{
 			public readonly List<string> Events = new List<string>();
-			public int numberOfCells(UnityFacade.TableView table) { return 10; }
-			public ui.TableViewCell cellForRow(UnityFacade.TableView table, int row) { return (ui.TableViewCell)ui.TableViewCell.alloc().initWithFrame(Frame.make(0, 0, 10, 10)); }
+			public int Count = 10, Cells;
+			public int numberOfCells(UnityFacade.TableView table) { return Count; }
+			public ui.TableViewCell cellForRow(UnityFacade.TableView table, int row) { Cells++; return (ui.TableViewCell)ui.TableViewCell.alloc().initWithFrame(Frame.make(0, 0, 10, 10)); }
 			public int getHeightForCellAtIndex(UnityFacade.TableView table, int row) { return 50; }
 			public void willDisplayCellAtIndex(UnityFacade.TableView table, int row) { Events.Add("show " + row); }
 			public void cellHidden(UnityFacade.TableView table, int row) { Events.Add("hide " + row); }
@@ -234,6 +284,15 @@ namespace Tests
 				impl.setScrollBars(true, true);
 				h.Run("wait 0.1", "press 197 300", "move 197 280", "move 197 260", "release");
 				Assert.Equal(250, impl.getScrollValue(), 2);
+
+				// A reload takes the count and the cells from the data source again and drops the old cells.
+				UnityFacade.View old = impl.getCellAtRow(5);
+				rows.Count = 3;
+				rows.Cells = 0;
+				table.reloadData();
+				Assert.Equal(50, impl.getScrollValue(), 2);
+				Assert.Equal(2, rows.Cells);
+				Assert.DoesNotContain(Impl(old), impl.subviews);
 			}
 		}
 	}

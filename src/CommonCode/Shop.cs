@@ -164,7 +164,13 @@ namespace CommonCode {
         
         #endregion
 
+        /// <summary>
+        /// Takes the shop and its window off the screen; the next showShop builds the shop again.
+        /// </summary>
         public void OnCloseButtonClicked(){
+            ShopSystem.rootWindow.setVisible(false);
+            view.removeFromSuperview(true);
+            ShopSystem.shopViewController = null;
         }
     }
 }

@@ -8,7 +8,7 @@ using UnityFacade;
 namespace ui
 {
 	/// <summary>
-	/// Steps through frames 0 to 15 every 0.1 s, so one full cycle takes 1.6 s.
+	/// While animating, steps through frames 0 to 15 every 0.1 s, so one full cycle takes 1.6 s.
 	/// </summary>
 	public class ActivityIndicatorView : ui.View
 	{
@@ -49,6 +49,9 @@ namespace ui
 			return view;
 		}
         private void update(object sender) {
+            if (!_animating) {
+                return;
+            }
             string filePath = Unity.convertResourcesNameToLoadablePath(("UIActivityIndicatorViewStyleGraySmall_" + this._iter + ".png"), null);
             // The internal view may not exist yet, so the frame is skipped until it does.
             if (_internalView != null) {

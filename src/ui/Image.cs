@@ -14,7 +14,7 @@ namespace ui
         }
         public static Image imageNamed(string fileName)
         {
-            string ext = System.IO.Path.GetExtension(fileName);
+            string ext = System.IO.Path.GetExtension(fileName)?.TrimStart('.');
 
             // A name without an extension gets "png", so "icon" becomes "icon.png".
             if (ext == null || ext == string.Empty)

@@ -1,10 +1,11 @@
 // Stand-in for the Unity engine: textures, materials, meshes, cameras and the immediate-mode GUI.
 // A renderer is not rebuilt: nothing is drawn. Each frame's GUI draws (texture, rect, colour, text)
-// are recorded so that the host can show them.
+// are recorded so that the host can show them, placed by GUI.matrix and in the order of GUI.depth.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -213,12 +214,17 @@ namespace UnityEngine
 
 		internal static void Reset() { building = new List<GUIDraw>(); LastFrame = building; }
 		internal static void BeginFrame() { building = new List<GUIDraw>(); Event.current = new Event(); }
-		internal static void EndFrame() { LastFrame = building; }
+		/// <summary>Like the engine, a lower depth is drawn on top; draws of one depth keep their order.</summary>
+		internal static void EndFrame() { LastFrame = building.OrderByDescending(d => d.depth).ToList(); }
 		internal static void BeginOnGUI() { color = Color.white; matrix = Matrix4x4.identity; depth = 0; }
 		/// <summary>The draws recorded so far in this frame's OnGUI calls.</summary>
 		public static IReadOnlyList<GUIDraw> ThisFrame { get { return building; } }
+		/// <summary>The rect is placed and scaled by GUI.matrix about its centre; a rotation is not recorded.</summary>
 		internal static void Record(string kind, Texture texture, Rect rect, Color tint, string text = null)
 		{
+			Vector3 centre = matrix.MultiplyPoint(new Vector3(rect.center.x, rect.center.y, 0));
+			float width = rect.width * new Vector2(matrix.m00, matrix.m10).magnitude, height = rect.height * new Vector2(matrix.m01, matrix.m11).magnitude;
+			rect = new Rect(centre.x - width / 2, centre.y - height / 2, width, height);
 			building.Add(new GUIDraw { kind = kind, texture = texture == null ? null : texture.name, rect = rect, color = tint, text = text, depth = depth });
 		}
 
