@@ -29,6 +29,8 @@ namespace Host
 			SnakeMedia snakeMedia = SnakeMediaPrefab();
 			Creature[] snakes = { SnakePrefab(2 * continent, snakeMedia), SnakePrefab(2 * continent + 1, snakeMedia) };
 			Creature[] spiders = { SpiderPrefab(10 + continent) };
+			// The inspector's risk point bonus is the continent's base snake score (Game.ContinentBaseSnakeScore).
+			foreach (Creature c in snakes.Concat(spiders)) c.riskPointBonus = 100 << continent;
 
 			// The stand-in samples no poses, so the walk does not move the camera: every event sits where it looks.
 			EncounterControl control = Make<EncounterControl>("EncounterControl", c => { c.filterMinDistance = 0.1f; c.events = new SnakeEvent[0]; });

@@ -47,7 +47,7 @@ public class LevelSelector : MenuScreen {
 	static int[] badgeLeftCorners = new int[] {23, 7, 33, 347, 547, 593};
 	static int[] badgeBottomCorners = new int[] {21, 459, 173, 273, 449, 153};
 
-	private Color friendWorseColor = new Color(152f, 142.5f, 111f) / 510f;
+	private Color friendWorseColor = new Color(152f, 142.5f, 111f, 255f) / 510f;
 	public Color[] difficultyFontColors = new Color[5];
 	public string[] difficultyTexts = new[] {"Very Easy", "Easy", "Medium", "Hard", "Very Hard"};
 	

@@ -371,8 +371,8 @@ public class ShopOverlay : MenuScreen
 		// Hide ourselves if the user has enough coins
 		if (requestedCoins!=-1) {
 		int currentCoins = Persistent.GetMoney();
-		// Strictly greater, so reaching exactly the requested amount does not close the overlay.
-		bool haveEnough = currentCoins > requestedCoins;
+		// Reaching exactly the requested amount is enough, as for the pack highlight.
+		bool haveEnough = currentCoins >= requestedCoins;
 		// Without this, a fade already in progress would be restarted from zero every frame.
 		bool notAlreadyLeaving = !IsFadingOut();
 		

@@ -30,14 +30,14 @@ public class SpiderControlOld : MonoBehaviour
     }
 
     float smoothStepAlpha = Mathf.SmoothStep(0f, 1f, pathAlpha);
+    float sampleAlpha = pathAlpha;
     if (smooth == true)
     {
-      // With smoothing on, the eased value is written back into pathAlpha and so feeds the next
-      // frame's increment.
-      pathAlpha = smoothStepAlpha;
+      // With smoothing on, the path is sampled at the eased value; pathAlpha itself stays linear.
+      sampleAlpha = smoothStepAlpha;
     }
 
-    Vector3 sample = path.SamplePosition(pathAlpha);
+    Vector3 sample = path.SamplePosition(sampleAlpha);
     
     transform.position = sample;
   }

@@ -348,6 +348,36 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ABeatenFriendsNameShowsInTheMutedColour()
+		{
+			var gc = new GameCenterStandIn();
+			gc.AddFriend("bob", "Bob");
+			gc.AddScore("grp.NorthAmerica", "bob", 100);
+			using (Harness h = Launch(gc, ("NorthAmericaHighScore", 1200)))
+			{
+				Game.GoToLevelSelect(false);
+				h.Run("wait 1");
+				Assert.Equal(3, GUI.LastFrame.Count(d => d.texture == "FontMap" && d.rect.x > 45.5f && d.rect.x < 100 && d.rect.y > 90 && d.rect.y < 110 && d.color.a == 0.5f));
+			}
+		}
+
+		[Fact]
+		public void AFlawlessSouthAmericaRunScoresNearItsMaximumAndRatesFiveStars()
+		{
+			using (Harness h = Play(Game.levelIdSouthAmerica))
+			{
+				for (int i = 0; i < 5; i++)
+				{
+					Reach(h);
+					Attack(h, true);
+					Tap(h, Continue);
+				}
+				Assert.InRange(Pref("SouthAmericaHighScore"), 0.9f * Game.GetLevelMaxScore(Game.levelIdSouthAmerica), Game.GetLevelMaxScore(Game.levelIdSouthAmerica));
+				Assert.Equal(5, RatingOverlay.ComputeRatingContinent(Game.levelIdSouthAmerica));
+			}
+		}
+
+		[Fact]
 		public void ASpiderWalksItsWebTowardTheTouchAndItsFightIsWon()
 		{
 			using (Harness h = Play(Game.levelIdNorthAmerica))

@@ -8,9 +8,9 @@ namespace Tests
 	public class StoreTests
 	{
 		// Screen pixels from the bottom-left: Play in the main menu, South America on the map, its
-		// unlock button in the preview, and the buy buttons of the small and medium coin packs.
+		// unlock button in the preview, and the buy button of the small coin pack.
 		static readonly string[] ToUnlockSouthAmerica = { "wait 6", "tap 397 30", "wait 3", "tap 128 110", "wait 1.5", "tap 316 71", "wait 1.5" };
-		const string TapSmallPack = "tap 359 195", TapMediumPack = "tap 359 155";
+		const string TapSmallPack = "tap 359 195";
 
 		static bool PackButtonsShown() { return GUI.LastFrame.Count(d => d.texture == "pack_normal") == 3; }
 
@@ -32,9 +32,10 @@ namespace Tests
 				Assert.Equal(0, Persistent.GetMoney());
 				Assert.True(shop.enabled && PackButtonsShown());
 
-				AppStore.Pay("coins.medium");
-				h.Run(TapMediumPack, "wait 2");
-				Assert.Equal(300, Persistent.GetMoney());
+				// The 100 paid coins are exactly South America's price.
+				AppStore.Pay("coins.small");
+				h.Run(TapSmallPack, "wait 2");
+				Assert.Equal(100, Persistent.GetMoney());
 				Assert.False(shop.enabled);
 				Assert.DoesNotContain(h.Lines, l => l.StartsWith("Exception"));
 			}

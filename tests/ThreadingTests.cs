@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Base;
 using UnityThreading;
@@ -82,6 +83,18 @@ namespace Tests
 			finally { UnityEngine.Debug.Sink = sink; }
 			Assert.Equal("a=3; b=2; ", CookieJar.GetAsCookieString());
 			Assert.Equal("Cookie jar : Adding cookie : a -> 3", log[2]);
+			CookieJar.Clear();
+		}
+
+		[Fact]
+		public void ADateOrQuotedValueThatEndsASetCookieIsKept()
+		{
+			List<Dictionary<string, string>> cookies = new[] { "sid=abc123; path=/; expires=Wed, 09 Jun 2027 10:18:14 GMT", "token=\"a b\"" }
+				.SelectMany(CookieJar.ParseSetCookie).ToList();
+			Assert.Equal("Wed, 09 Jun 2027 10:18:14 GMT", cookies[0]["expires"]);
+			CookieJar.Clear();
+			cookies.ForEach(CookieJar.AddCookie);
+			Assert.Equal("sid=abc123; token=a b; ", CookieJar.GetAsCookieString());
 			CookieJar.Clear();
 		}
 	}

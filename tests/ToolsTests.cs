@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -203,6 +204,16 @@ namespace Tests
 			Assert.All(seen, p => Assert.True(p.y == 0 && Mathf.Abs(p.x) < 1.5f && Mathf.Abs(p.z) < 1.5f));
 			Assert.All(seen.Skip(1).Zip(seen, (a, b) => (a - b).magnitude), step => Assert.True(step < 0.05f));
 			Assert.True(seen.Distinct().Count() > 700);
+		}
+
+		[Fact]
+		public void SpiderControlOldWithSmoothingReachesItsTarget()
+		{
+			SpiderControlOld spider = Attach<SpiderControlOld>("Spider", s => { s.smooth = true; s.speed = 0.5f; });
+			Frames(1);
+			var path = (SpiderControlOld.BezierCurve)typeof(SpiderControlOld).GetField("path", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(spider);
+			Frames(58);
+			Assert.True((spider.transform.position - path.c2.pos).magnitude < 0.01f, spider.transform.position + " -> " + path.c2.pos);
 		}
 
 		[Fact]

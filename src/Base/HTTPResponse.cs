@@ -127,7 +127,7 @@ namespace Base
 
 				// inserting a marquee around the date values
 				// this escapes the contained semi-colons
-				MatchCollection matches = Regex.Matches (Set_Cookie, @"expires=([A-Z][a-z][a-z],[a-zA-Z\d\s:-]*)[;]", RegexOptions.IgnoreCase);
+				MatchCollection matches = Regex.Matches (Set_Cookie, @"expires=([A-Z][a-z][a-z],[a-zA-Z\d\s:-]*)(;|$)", RegexOptions.IgnoreCase);
 				int off = 0;
 				foreach (Match match in matches) {
 					int start = match.Groups [1].Index;
@@ -168,10 +168,10 @@ namespace Base
 						}
 					} else {
 						a_token += cur_char;
-						if (charIndex == Set_Cookie.Length - 1 && a_token.Trim (new Char[]{ ' ' }) != string.Empty) {
-							tokens.Add (a_token.Trim (new Char[]{ ' ' }));
-						}
 					}
+				}
+				if (a_token.Trim (new Char[]{ ' ' }) != string.Empty) {
+					tokens.Add (a_token.Trim (new Char[]{ ' ' }));
 				}
 
 				List<Dictionary<string, string>> result = new List<Dictionary<string, string>> ();
