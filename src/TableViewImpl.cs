@@ -7,8 +7,9 @@ using UnityFacade;
 /// The engine view of a ui.TableView. Rows are stacked from the top by the delegate's heights on a
 /// NewGUIDraggable that scrolls inside this view's clipped bounds. A row's cell comes from the data
 /// source the first time the row comes into view and is kept for that row by the ui.TableView
-/// wrapper until reloadData; cells are shown and hidden, with willDisplayCellAtIndex and cellHidden, as their rows
-/// scroll in and out of view. The scroll value is how far the rows are scrolled up, in points.
+/// wrapper until reloadData; cells are shown and hidden, with willDisplayCellAtIndex and
+/// cellHidden, as their rows scroll in and out of view. The scroll value is how far the rows are
+/// scrolled up, in points.
 /// </summary>
 public class TableViewImpl : ViewImpl, UnityFacade.TableView {
 	const float ScrollBarWidth = 6;
