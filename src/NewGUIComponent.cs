@@ -72,6 +72,17 @@ public class NewGUIComponent : MonoBehaviour, NewGUIInputListener, NewGUIEventLi
             Debug.Log (name + " is subscribing to input.");
             inputController.AddInputListener (this);
         }
+    }
+
+    /// <summary>
+    /// Moves this component from its old parent's eventListeners to the new parent's, so only the
+    /// current parent forwards events to it, once.
+    /// </summary>
+    public void SetParent(NewGUIComponent newParent) {
+        if (parent != null) {
+            parent.eventListeners.Remove(this);
+        }
+        parent = newParent;
         if (parent != null) {
             parent.AddEventListener(this);
         }

@@ -32,7 +32,7 @@ public class TableViewImpl : ViewImpl, UnityFacade.TableView {
 		GameObject contentObject = new GameObject("TableViewContent");
 		contentObject.transform.parent = this.transform;
 		content = contentObject.AddComponent<NewGUIDraggable>();
-		content.parent = this.newGuiComponent;
+		content.SetParent(this.newGuiComponent);
 		content.onDragged.Add(delegate { draggedSinceTouchDown = true; });
 	}
 
@@ -60,7 +60,7 @@ public class TableViewImpl : ViewImpl, UnityFacade.TableView {
 	public override void addSubview(UnityFacade.View subview, bool _updateHierachy = true) {
 		base.addSubview(subview, _updateHierachy);
 		if (subview != null && (ViewImpl)subview.getImpl() != scrollBar) {
-			((ViewImpl)subview.getImpl()).newGuiComponent.parent = content;
+			((ViewImpl)subview.getImpl()).newGuiComponent.SetParent(content);
 		}
 	}
 

@@ -349,7 +349,7 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
 		UnityEngine.Debug.Log("ViewImpl.transform: " + this.transform);
 		impl.AttachToTransform(this.transform);
 		impl.viewParent = this;
-		impl.newGuiComponent.parent = this.newGuiComponent;
+		impl.newGuiComponent.SetParent(this.newGuiComponent);
 		// This must follow the viewParent assignment, because ShouldBeRendered walks up the parent
 		// chain.
 		impl.UpdateNewGuiRenderedRecursively();
@@ -405,7 +405,7 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
 		// or hidden by its own flag alone. Its transform stays under the old parent unless
 		// andDestroy is set.
 		this.viewParent.removeSubviewFromContainer(this);
-		this.newGuiComponent.parent = null;
+		this.newGuiComponent.SetParent(null);
 		this.viewParent = null;
 		this.UpdateNewGuiRenderedRecursively();
 		

@@ -89,12 +89,13 @@ namespace Tests
 		[Fact]
 		public void ADateOrQuotedValueThatEndsASetCookieIsKept()
 		{
-			List<Dictionary<string, string>> cookies = new[] { "sid=abc123; path=/; expires=Wed, 09 Jun 2027 10:18:14 GMT", "token=\"a b\"" }
-				.SelectMany(CookieJar.ParseSetCookie).ToList();
+			List<Dictionary<string, string>> cookies = new[] { "sid=abc123; path=/; expires=Wed, 09 Jun 2027 10:18:14 GMT", "token=\"a b\"",
+				"id=7; expires=Wed, 09 Jun 2027 10:18:14 GMT, lang=sv" }.SelectMany(CookieJar.ParseSetCookie).ToList();
 			Assert.Equal("Wed, 09 Jun 2027 10:18:14 GMT", cookies[0]["expires"]);
+			Assert.Equal(new Dictionary<string, string> { { "id", "7" }, { "expires", "Wed, 09 Jun 2027 10:18:14 GMT" } }, cookies[2]);
 			CookieJar.Clear();
 			cookies.ForEach(CookieJar.AddCookie);
-			Assert.Equal("sid=abc123; token=a b; ", CookieJar.GetAsCookieString());
+			Assert.Equal("sid=abc123; token=a b; id=7; lang=sv; ", CookieJar.GetAsCookieString());
 			CookieJar.Clear();
 		}
 	}

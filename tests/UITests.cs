@@ -151,6 +151,9 @@ namespace Tests
 				h.Run("tap " + close.center.x + " " + (320 - close.center.y), "wait 0.1");
 				Assert.False(Impl(ShopSystem.rootWindow).isVisible());
 				Assert.True(Impl(shop.view).IsDestroyed());
+				// The closed shop takes no more touches and its indicator stops.
+				h.Run("tap " + close.center.x + " " + (320 - close.center.y), "wait 0.3");
+				Assert.DoesNotContain(h.Lines, line => line.Contains("Cannot remove") || line.Contains("no NewGUIRectMesh"));
 				ShopSystem.showShop();
 				Assert.NotSame(shop, ShopSystem.shopViewController);
 				Assert.True(Impl(ShopSystem.rootWindow).isVisible());
@@ -173,7 +176,10 @@ namespace Tests
 				Assert.Equal(120, table.getDelegate().getHeightForCellAtIndex(table, 0));
 
 				h.Run("tap 240 146");
-				Assert.Contains("Login button clicked", h.Lines);
+				table.reloadData();
+				Assert.Same(content, table.getCellAtRow(0));
+				h.Run("tap 240 146");
+				Assert.Equal(2, h.Lines.Count(line => line == "Login button clicked"));
 			}
 		}
 
@@ -293,6 +299,9 @@ namespace Tests
 				Assert.Equal(50, impl.getScrollValue(), 2);
 				Assert.Equal(2, rows.Cells);
 				Assert.DoesNotContain(Impl(old), impl.subviews);
+				rows.Events.Clear();
+				h.Run("tap 100 295");
+				Assert.Equal(new[] { "select 1" }, rows.Events);
 			}
 		}
 	}

@@ -127,7 +127,7 @@ namespace Base
 
 				// inserting a marquee around the date values
 				// this escapes the contained semi-colons
-				MatchCollection matches = Regex.Matches (Set_Cookie, @"expires=([A-Z][a-z][a-z],[a-zA-Z\d\s:-]*)(;|$)", RegexOptions.IgnoreCase);
+				MatchCollection matches = Regex.Matches (Set_Cookie, @"expires=([A-Z][a-z][a-z],[a-zA-Z\d\s:-]*)([;,]|$)", RegexOptions.IgnoreCase);
 				int off = 0;
 				foreach (Match match in matches) {
 					int start = match.Groups [1].Index;

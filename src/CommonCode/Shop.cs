@@ -165,9 +165,10 @@ namespace CommonCode {
         #endregion
 
         /// <summary>
-        /// Takes the shop and its window off the screen; the next showShop builds the shop again.
+        /// Stops the indicator and takes the shop and its window off the screen; the next showShop builds the shop again.
         /// </summary>
         public void OnCloseButtonClicked(){
+            indicator.stopAnimating();
             ShopSystem.rootWindow.setVisible(false);
             view.removeFromSuperview(true);
             ShopSystem.shopViewController = null;
