@@ -10,8 +10,8 @@ using ui;
 
 /// <summary>
 /// A view backed by a NewGUIComponent. addSubview and removeFromSuperview keep three links in step:
-/// the subviews list, viewParent and newGuiComponent.parent. The transform parent follows them,
-/// except on a removal without destroy.
+/// the subviews list, viewParent and newGuiComponent.parent, whose eventListeners follow it. The
+/// transform parent follows them, except on a removal without destroy.
 /// </summary>
 public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
 	public AnimatorImpl animator;
