@@ -148,11 +148,12 @@ namespace Tests
 
 				// Close takes the shop and its window off the screen; the next showShop builds it again.
 				Rect close = Impl(shop.closeButton).newGuiComponent.AbsoluteBounds();
-				h.Run("tap " + close.center.x + " " + (320 - close.center.y), "wait 0.1");
+				string tapClose = "tap " + close.center.x + " " + (320 - close.center.y);
+				h.Run(tapClose, "wait 0.1");
 				Assert.False(Impl(ShopSystem.rootWindow).isVisible());
 				Assert.True(Impl(shop.view).IsDestroyed());
 				// The closed shop takes no more touches and its indicator stops.
-				h.Run("tap " + close.center.x + " " + (320 - close.center.y), "wait 0.3");
+				h.Run(tapClose, "wait 0.3");
 				Assert.DoesNotContain(h.Lines, line => line.Contains("Cannot remove") || line.Contains("no NewGUIRectMesh"));
 				ShopSystem.showShop();
 				Assert.NotSame(shop, ShopSystem.shopViewController);

@@ -165,7 +165,8 @@ namespace CommonCode {
         #endregion
 
         /// <summary>
-        /// Stops the indicator and takes the shop and its window off the screen; the next showShop builds the shop again.
+        /// Stops the indicator and takes the shop and its window off the screen; the next showShop
+        /// builds the shop again.
         /// </summary>
         public void OnCloseButtonClicked(){
             indicator.stopAnimating();
