@@ -221,12 +221,13 @@ return true;
     }
 
     /// <summary>
-    /// Children get the touch first; if any child responds, this component counts the touch as
-    /// outside and fires onTouchOther instead of onTouchDown.
+    /// Children get the touch first, from a copy of eventListeners, so a handler may add or remove
+    /// views; if any child responds, this component counts the touch as outside and fires
+    /// onTouchOther instead of onTouchDown.
     /// </summary>
     public virtual bool GUITouchDown(Vector2 position) {
         bool responded = false;
-        foreach (NewGUIEventListener listener in eventListeners) {
+        foreach (NewGUIEventListener listener in eventListeners.ToArray()) {
             responded |= listener.GUITouchDown(position);
         }
 
@@ -251,7 +252,7 @@ return true;
     /// </summary>
     public virtual bool GUITouchRelease(Vector2 position) {
         bool responded = false;
-        foreach (NewGUIEventListener listener in eventListeners) {
+        foreach (NewGUIEventListener listener in eventListeners.ToArray()) {
             responded |= listener.GUITouchRelease(position);
         }
 
@@ -274,7 +275,7 @@ return true;
     public virtual bool GUITouchDrag(Vector2 position) {
         bool respond = true;
         bool responded = false;
-        foreach (NewGUIEventListener listener in eventListeners) {
+        foreach (NewGUIEventListener listener in eventListeners.ToArray()) {
             responded |= listener.GUITouchDrag(position);
         }
 

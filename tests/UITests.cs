@@ -150,6 +150,7 @@ namespace Tests
 				Rect close = Impl(shop.closeButton).newGuiComponent.AbsoluteBounds();
 				string tapClose = "tap " + close.center.x + " " + (320 - close.center.y);
 				h.Run(tapClose, "wait 0.1");
+				Assert.DoesNotContain(h.Lines, line => line.Contains("Collection was modified"));
 				Assert.False(Impl(ShopSystem.rootWindow).isVisible());
 				Assert.True(Impl(shop.view).IsDestroyed());
 				// The closed shop takes no more touches and its indicator stops.
