@@ -87,15 +87,16 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ADateOrQuotedValueThatEndsASetCookieIsKept()
+		public void ADateOrQuotedValueThatEndsASetCookieOrAnEqualsSignInAValueIsKept()
 		{
 			List<Dictionary<string, string>> cookies = new[] { "sid=abc123; path=/; expires=Wed, 09 Jun 2027 10:18:14 GMT", "token=\"a b\"",
-				"id=7; expires=Wed, 09 Jun 2027 10:18:14 GMT, lang=sv" }.SelectMany(CookieJar.ParseSetCookie).ToList();
+				"id=7; expires=Wed, 09 Jun 2027 10:18:14 GMT, lang=sv", "key=YWI=; path=/" }.SelectMany(CookieJar.ParseSetCookie).ToList();
 			Assert.Equal("Wed, 09 Jun 2027 10:18:14 GMT", cookies[0]["expires"]);
 			Assert.Equal(new Dictionary<string, string> { { "id", "7" }, { "expires", "Wed, 09 Jun 2027 10:18:14 GMT" } }, cookies[2]);
+			Assert.Equal(new Dictionary<string, string> { { "key", "YWI=" }, { "path", "/" } }, cookies[4]);
 			CookieJar.Clear();
 			cookies.ForEach(CookieJar.AddCookie);
-			Assert.Equal("sid=abc123; token=a b; id=7; lang=sv; ", CookieJar.GetAsCookieString());
+			Assert.Equal("sid=abc123; token=a b; id=7; lang=sv; key=YWI=; ", CookieJar.GetAsCookieString());
 			CookieJar.Clear();
 		}
 	}

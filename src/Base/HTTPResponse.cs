@@ -144,9 +144,10 @@ namespace Base
 				// tokenize :
 				string a_token = string.Empty;
 				bool a_string = false;
+				bool a_value = false;
 				List<string> tokens = new List<string> ();
 				// Delimiters become their own tokens and quotes are dropped, so "a=1; b" yields a,
-				// =, 1, ;, b.
+				// =, 1, ;, b. Only the first '=' of a pair splits it: "a=b=" yields a, =, b=.
 				for (int charIndex = 0; charIndex < Set_Cookie.Length; charIndex++) {
 					char cur_char = Set_Cookie [charIndex];
 					if (cur_char == '"') {
@@ -159,9 +160,10 @@ namespace Base
 						}
 					} else if (cur_char == ';' || cur_char == ',' || cur_char == '=') {
 						// we have a token delimiter
-						if (a_string) {
+						if (a_string || cur_char == '=' && a_value) {
 							a_token += cur_char;
 						} else {
+							a_value = cur_char == '=';
 							tokens.Add (a_token.Trim (new Char[]{ ' ' }));
 							a_token = string.Empty;
 							tokens.Add (string.Empty + cur_char);
