@@ -402,10 +402,11 @@ public class CameraControl : PlayerControl.Walker
 			Vector3 pos = cur.SamplePosition(phy);
 			Vector3 srot = cur.c1.rot;
 			Vector3 drot = cur.c2.rot;
-			// The orientation is eased with smt while the position follows phy along the curve.
-			Vector3 rot = Vector3.Slerp(srot, drot, smt);
+			// The orientation is eased with smt, the short way round, while the position follows phy
+			// along the curve.
+			Quaternion rot = Quaternion.Slerp(Quaternion.Euler(srot), Quaternion.Euler(drot), smt);
 			Camera.main.transform.position = pos;
-			Camera.main.transform.eulerAngles = rot;
+			Camera.main.transform.rotation = rot;
 		} 
 
 		// Check if we arrived yet
@@ -569,7 +570,7 @@ public class CameraControl : PlayerControl.Walker
 		}
 		if (encounterMode == SlowdownMode.BezierTime) {
 			float difp = CyclicDisplacement(timePos, timeDst);
-			ScaledBezier bm = ComputeBezierSlowdown(timePos, timePos + difp, speed, difp);
+			ScaledBezier bm = ComputeBezierSlowdown(timePos, timePos + difp, timeVel, difp);
 			encounterCurve = bm.curve;
 			encounterDur = bm.duration;
 		}
@@ -696,8 +697,8 @@ public class CameraControl : PlayerControl.Walker
 		var levelId = Game.GetInstance().GetLevelId();
 		var spiderUnlocked = Persistent.IsSpiderUnlocked(levelId);
 		float rndValue = UnityEngine.Random.Range(0f, 1f);
-		// When spiders are locked the draw always falls through to snakes.
-		if (rndValue < snakeChance || !spiderUnlocked) {
+		// When spiders are locked or none is linked, the draw always falls through to snakes.
+		if (rndValue < snakeChance || !spiderUnlocked || e.spiderLinks.Length == 0) {
 			var snakes = e.snakeLinks;
 			int rndIndex = UnityEngine.Random.Range(0, snakes.Length);
 			return snakes[rndIndex];

@@ -129,6 +129,10 @@ public abstract class Creature : MonoBehaviour
 
 		retriesUsed = 0;
 		provokation = 0;
+		annoyance = annoyanceInitial;
+		smoothedProvokation = 0;
+		oldAggravation = 0;
+		reachedTimer = float.NegativeInfinity;
 
 		pressed = false;
 	}

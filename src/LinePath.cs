@@ -281,7 +281,9 @@ public class LinePath:MonoBehaviour {
     public Quaternion SampleRotation(float alpha) {
       float t = alpha;
       Vector3 p0 = c1.rot;
-      Vector3 p3 = c2.rot;
+      // The end angles are taken the short way from the start, e.g. 350 to 10 as 350 to 370.
+      Vector3 p3 = p0 + new Vector3(Mathf.DeltaAngle(p0.x, c2.rot.x), Mathf.DeltaAngle(p0.y, c2.rot.y),
+                                    Mathf.DeltaAngle(p0.z, c2.rot.z));
       Vector3 p1 = p0 + c1.rotTang;
       Vector3 p2 = p3 + c2.rotTang;
       // Euler angles go through the same cubic one by one before being turned back into a

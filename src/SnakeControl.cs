@@ -72,6 +72,8 @@ public class SnakeControl : Creature {
 	
 	protected void Action(float duration){
 		CloseMouth(duration);
+		hasPlayedEndAttack = false;
+		hasPlayedEndScareEffect = false;
 		
 		TryPlaySound(mediaInstance.attackStartSound);
 		TryPlaySound(mediaInstance.openMouth);
@@ -183,7 +185,8 @@ public class SnakeControl : Creature {
 		base.CombatEnded();
 		
 		// Freezes the tongue at its current frame when combat ends.
-		snakeAni[toungeAniName].speed = 0;
+		if(snakeAni[toungeAniName] != null)
+			snakeAni[toungeAniName].speed = 0;
 	}
 	
 	protected override void SimulateAggravation(){
@@ -353,7 +356,7 @@ public class SnakeControl : Creature {
 	private void CreateMediaInstance(){
 		if(mediaInstance != null) return;
 		mediaInstance = (SnakeMedia)Object.Instantiate(media);
-		mediaInstance.transform.localPosition = Vector3.zero;
 		mediaInstance.transform.parent = transform;
+		mediaInstance.transform.localPosition = Vector3.zero;
 	}
 }

@@ -32,7 +32,7 @@ public class SnakeEvent : MonoBehaviour {
 				// unit scale.
 				Vector3 p = -pPlane - pPath;
 				
-				Quaternion r = new Quaternion();
+				Quaternion r = Quaternion.identity;
 				
 				// The prefab scale is saved before reparenting and set again as local scale.
 				Vector3 scale = snake.transform.localScale;

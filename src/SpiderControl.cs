@@ -189,10 +189,9 @@ public class SpiderControl : Creature
 		if (mediaInstance != null) { return; }
 		
 		mediaInstance = Instantiate(mediaPrefab) as SpiderMedia;
-		// Zeroed before reparenting, so the position is set before the object moves under this
-		// transform.
-		mediaInstance.transform.localPosition = Vector3.zero;
+		// Zeroed after reparenting, so the media sits on this transform.
 		mediaInstance.transform.parent = transform;
+		mediaInstance.transform.localPosition = Vector3.zero;
 	}
 
 	public override void Wakeup()

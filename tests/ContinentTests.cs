@@ -446,5 +446,100 @@ namespace Tests
 				Assert.Equal(Enumerable.Range(0, pictures).Select(i => "coin" + i), GUI.ThisFrame.Skip(from).Select(d => d.texture).Distinct().OrderBy(n => n));
 			}
 		}
+
+		// Creatures met again, their sounds and the camera's turn to a creature's anchor.
+
+		static CameraControl Walker => Object.FindObjectOfType<CameraControl>();
+		static SnakeEvent[] Events => Object.FindObjectOfType<EncounterControl>().events;
+
+		[Fact]
+		public void EachCreaturesSoundsSitOnIt()
+		{
+			foreach (bool spider in new[] { false, true })
+				using (Harness h = Play(Game.levelIdNorthAmerica))
+				{
+					Walker.encounter = Events.First(e => e.isSpiderEvent == spider);
+					h.Run("wait 0");
+					Creature c = Walker.encounter.snake;
+					Assert.True(((Component)Field(c, "mediaInstance")).transform.position == c.transform.position);
+				}
+		}
+
+		[Fact]
+		public void ASnakeStrikingAgainAfterAFleePlaysItsBiteSoundAgain()
+		{
+			using (Harness h = Play(Game.levelIdNorthAmerica))
+			{
+				Creature c = Reach(h);
+				c.scareProbability = 0;
+				AudioSource bite = ((SnakeMedia)Field(c, "mediaInstance")).scareEffectSoundBite;
+				Until(h, () => bite.PlayCount == 1);
+				h.Run("release", Aim);
+				Attack(h, false);
+				Assert.Equal(2, bite.PlayCount);
+			}
+		}
+
+		[Fact]
+		public void ASnakeWithoutATongueClipEndsItsFightCleanly()
+		{
+			using (Harness h = Play(Game.levelIdNorthAmerica))
+			{
+				foreach (SnakeControl s in Events[0].prefabs) s.toungeAniName = "Tongue";
+				Reach(h);
+				Attack(h, false);
+				Assert.DoesNotContain(h.Lines, l => l.StartsWith("Exception:"));
+			}
+		}
+
+		[Fact]
+		public void AKeptCreatureSpawnedAgainStartsAtNoRisk()
+		{
+			using (Harness h = Play(Game.levelIdNorthAmerica))
+			{
+				Creature c = Reach(h);
+				Attack(h, false);
+				SnakeEvent e = Player.GetEncounter();
+				e.prefabs = new Creature[0];
+				Tap(h, Continue);
+				e.Spawn();
+				Assert.Same(c, e.snake);
+				Assert.Equal((0f, 0f), (c.GetRiskAlpha(), (float)Field(c, "annoyance")));
+			}
+		}
+
+		[Fact]
+		public void AFirstDrawOfASpiderWhereNoneIsLinkedTakesASnake()
+		{
+			using (Harness h = Play(Game.levelIdNorthAmerica))
+			{
+				Walker.skipFirst = true;
+				Walker.snakeChance = 0;
+				Walker.encounter.spiderLinks = new SnakeEvent[0];
+				Assert.Contains(Reach(h).GetCreatureTypeId(), new[] { 0, 1 });
+			}
+		}
+
+		[Fact]
+		public void TheCameraTurnsTheShortWayToACreaturesAnchor()
+		{
+			using (Harness h = Play(Game.levelIdNorthAmerica))
+			{
+				Walker.useBezierSpace = true;
+				h.Run("wait 0");
+				Transform cam = Walker.transform, anchor = new GameObject("Anchor").transform;
+				cam.rotation = Quaternion.Euler(0, 10, 0);
+				anchor.position = cam.position;
+				anchor.rotation = Quaternion.Euler(0, 350, 0);
+				Creature c = Walker.encounter.snake;
+				c.cameraAnchor = anchor;
+				float widest = 0;
+				h.Run(Aim);
+				for (int i = 0; i < 1800 && State(c) != "Begun"; i++) { h.Player.Frames(1); widest = Math.Max(widest, Vector3.Angle(cam.forward, Vector3.forward)); }
+				Assert.Equal("Begun", State(c));
+				Assert.InRange(widest, 9.9f, 10.1f);
+				Assert.True(Vector3.Angle(cam.forward, anchor.forward) < 0.1f);
+			}
+		}
 	}
 }

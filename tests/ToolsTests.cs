@@ -183,6 +183,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void LinePathWalkerTurnsTheShortWayAcrossNorth()
+		{
+			float[] yaws = { 350, 10, 30 };
+			PathControl[] nodes = yaws.Select((y, i) => Attach<PathControl>("Node" + i, n =>
+			{
+				n.transform.position = new Vector3(2 * i, 0, 0);
+				n.transform.rotation = Quaternion.Euler(0, y, 0);
+			})).ToArray();
+			nodes[0].next = nodes[1];
+			nodes[1].next = nodes[2];
+			LineSnakePath path = Attach<LineSnakePath>("Path", p => { p.firstNode = nodes[0]; p.snake = Snake(); p.speed = 2; });
+			LinePathWalker walker = Attach<LinePathWalker>("Walker", w => w.paths = new[] { path });
+			for (int i = 0; i < 90 && !walker.waiting; i++)
+			{
+				Frames(1);
+				Assert.InRange(Vector3.Angle(walker.transform.forward, Quaternion.Euler(0, 10, 0) * Vector3.forward), 0, 20.1f);
+			}
+			Assert.True(walker.waiting);
+		}
+
+		[Fact]
 		public void AnimationWalkerRidesThePathClipAndWakesTheCreatureWhenItEnds()
 		{
 			Creature snake = Snake();
