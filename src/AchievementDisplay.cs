@@ -50,9 +50,8 @@ public class AchievementDisplay : MonoBehaviour {
 			itemCurrent++;
 			itemCooldown = itemDuration;
 
-			// Compared before wrapping, so the check depends on itemLast not having wrapped past
-			// itemCurrent.
-			if (itemCurrent > itemLast) {
+			// Compared on the ring, so it holds when itemLast has wrapped past the end.
+			if (itemCurrent % maxItems == (itemLast + 1) % maxItems) {
 				itemDisplaying = false;
 			}
 			

@@ -611,6 +611,7 @@ public class Game : MonoBehaviour
 				loadingLeaderboards = false;
 			} else {
 				Debug.LogWarning("Failed to load friends");
+				loadingLeaderboards = false;
 			}
 		});
 	}
@@ -1001,7 +1002,8 @@ public class Game : MonoBehaviour
 		};
 		int levelCompleteBaseAward = levelCompleteMoneyAwards[continentId-1];
 
-		int encounterCount = continentId * PlayerControl.EncountersLimit;
+		// In the World Tour the combo runs on across continents; a single level holds one run of encounters.
+		int encounterCount = (multilaneMode ? continentId : 1) * PlayerControl.EncountersLimit;
 		int snakeScore = ComputeSnakeScore(continentId);
 		int comboBonus = GetComboBonus(encounterCount, levelId);
 		int fullSnakeScore = snakeScore + comboBonus;

@@ -75,6 +75,16 @@ public class NewGUIComponent : MonoBehaviour, NewGUIInputListener, NewGUIEventLi
     }
 
     /// <summary>
+    /// A destroyed component leaves its parent's eventListeners and the input's listeners.
+    /// </summary>
+    void OnDestroy() {
+        SetParent(null);
+        if (inputController != null) {
+            inputController.RemoveInputListener(this);
+        }
+    }
+
+    /// <summary>
     /// Moves this component from its old parent's eventListeners to the new parent's, so only the
     /// current parent forwards events to it, once.
     /// </summary>

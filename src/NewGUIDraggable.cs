@@ -65,7 +65,7 @@ public class NewGUIDraggable : NewGUIComponent {
     /// </summary>
     public float ComputeScrollLimit() {
         if (parent == null) {
-            return size.y;
+            return -size.y;
         } else {
             float heightWithoutOffset = size.y + 2*offset.y;
             return Mathf.Min(0f, parent.size.y - heightWithoutOffset);

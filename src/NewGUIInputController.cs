@@ -39,6 +39,10 @@ public class NewGUIInputController : MonoBehaviour, NewGUIInputListener {
 		listeners.Add(listener);
 	}
 	
+	public void RemoveInputListener(NewGUIInputListener listener) {
+		listeners.Remove(listener);
+	}
+	
 	//-----------------------------------------
 	//  HELPERS
 	//-----------------------------------------

@@ -2534,8 +2534,9 @@ public class OverlayScreen : MenuScreen
 	
 	protected override void ButtonClicked(Button btn)
 	{
-		// ClickedOverlay plays its own sound, and only when a tap actually advances something.
-		if (btn != overlayBtn) { // Do not play this when user clicks overlay box
+		// ClickedOverlay plays its own sound, and only when a tap actually advances something;
+		// the dig and map buttons play theirs too.
+		if (btn != overlayBtn && btn != digBtn && btn != mapBtn) { // Do not play this when user clicks overlay box
 			Game.GetInstance().PlayButtonRelease();
 		}
 		if (btn == backBtn)

@@ -88,9 +88,15 @@ public class Persistent {
       }
    }
 
+   /// <summary>
+   /// Stores only a score no lower than the stored high score, so the best is kept.
+   /// </summary>
    public static void ReportHighscore(int score, int levelId)
    {
       string prefName = GetHighscorePref(levelId);
+      if(score < GetHighscore(levelId)) {
+         return;
+      }
       PlayerPrefs.SetInt(prefName, score);
    }
 

@@ -197,7 +197,7 @@ public class SpiderInfoOverlay : MenuScreen {
 
 		// -1 at start, 0 once faded in, 1 after fading out, so the panel drops from above and
 		// leaves downward.
-		float trapez = -(1 - fadeIn + fadeOut);
+		float trapez = -(1 - fadeIn) + fadeOut;
 
 		float alpha = trapez > 0 ? Mathf.SmoothStep(0, 1, trapez) : Mathf.SmoothStep(0, -1, -trapez);
 

@@ -192,8 +192,8 @@ public class TreasureQuests
         // Clearing the state is what lets QuestMapFound offer a new quest.
         PlayerPrefs.SetInt(stateKey, StateNone);
 
-        // After the first basic quest (Africa) the origin is IdBasicAustralia, an id, while all
-        // other paths store a level id; GetQuestOrigin is compared against level ids.
+        // After the first basic quest (Africa) the origin is Australia; every path stores a level
+        // id, as GetQuestOrigin is compared against level ids.
         int questOrigin = ComputeQuestOrigin(levelId, questId);
         Debug.Log("Quest origin: " + questOrigin);
         PlayerPrefs.SetInt(originKey, questOrigin);
@@ -201,7 +201,7 @@ public class TreasureQuests
 
     static int ComputeQuestOrigin(int levelId, int questId)
     {
-        if (questId == IdBasicAfrica) { return IdBasicAustralia; }
+        if (questId == IdBasicAfrica) { return Game.levelIdAustralia; }
         return ComputeRandomOrigin(levelId);
     }
 
@@ -284,12 +284,12 @@ public class TreasureQuests
     }
 
     /// <summary>
-    /// levelIdKey is not deleted here, so GetQuestLevelId keeps returning the last target after a
-    /// reset.
+    /// Deletes every quest key, so GetQuestLevelId returns -1 after a reset.
     /// </summary>
     public static void ResetQuests()
     {
         PlayerPrefs.DeleteKey(idKey);
+        PlayerPrefs.DeleteKey(levelIdKey);
         PlayerPrefs.DeleteKey(stateKey);
         PlayerPrefs.DeleteKey(awardKey);
         PlayerPrefs.DeleteKey(locationKey);

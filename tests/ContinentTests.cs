@@ -446,5 +446,21 @@ namespace Tests
 				Assert.Equal(Enumerable.Range(0, pictures).Select(i => "coin" + i), GUI.ThisFrame.Skip(from).Select(d => d.texture).Distinct().OrderBy(n => n));
 			}
 		}
+
+		// Money for a level's end.
+		[Fact]
+		public void EachContinentsMaximumScoreEarnsItsFullLevelAward()
+		{
+			using (Harness h = Launch(new GameCenterStandIn()))
+			{
+				int[] baseAwards = { 14, 24, 36, 57, 96 };
+				for (int continent = 0; continent < baseAwards.Length; continent++)
+				{
+					Game.InitSinglelane(continent);
+					Game.AwardPoints(Game.GetLevelMaxScore(continent + 1));
+					Assert.InRange(Game.LevelCompletedMoneyAward(), baseAwards[continent], baseAwards[continent] / 0.95f);
+				}
+			}
+		}
 	}
 }

@@ -218,5 +218,25 @@ namespace Tests
 				Assert.Equal("Achievements", Last(h));
 			}
 		}
+
+		// Player data the menus show: the best score per level and where the next treasure quest begins.
+		[Fact]
+		public void ALowerScoreLeavesTheStoredHighscore()
+		{
+			PlayerPrefs.FilePath = null;
+			Persistent.ReportHighscore(900, Game.levelIdAfrica);
+			Persistent.ReportHighscore(600, Game.levelIdAfrica);
+			Assert.Equal(900, Persistent.GetHighscore(Game.levelIdAfrica));
+		}
+
+		[Fact]
+		public void TheBasicAfricaQuestFinishedLastStartsTheNextQuestInAustralia()
+		{
+			PlayerPrefs.FilePath = null;
+			PlayerPrefs.SetInt("TreasureQuestsCompleted[" + TreasureQuests.IdBasicAustralia + "]", 1);
+			TreasureQuests.CompleteQuest(Game.levelIdAfrica, TreasureQuests.IdBasicAfrica);
+			Assert.Equal(Game.levelIdAustralia, TreasureQuests.GetQuestOrigin());
+			Assert.Equal(TreasureQuests.IdRandomAustralia, TreasureQuests.QuestMapFound(Game.levelIdAustralia));
+		}
 	}
 }
