@@ -1002,7 +1002,8 @@ public class Game : MonoBehaviour
 		};
 		int levelCompleteBaseAward = levelCompleteMoneyAwards[continentId-1];
 
-		// In the World Tour the combo runs on across continents; a single level holds one run of encounters.
+		// In the World Tour the combo runs on across continents; a single level holds one run of
+		// encounters.
 		int encounterCount = (multilaneMode ? continentId : 1) * PlayerControl.EncountersLimit;
 		int snakeScore = ComputeSnakeScore(continentId);
 		int comboBonus = GetComboBonus(encounterCount, levelId);
