@@ -541,5 +541,21 @@ namespace Tests
 				Assert.True(Vector3.Angle(cam.forward, anchor.forward) < 0.1f);
 			}
 		}
+
+		// Money for a level's end.
+		[Fact]
+		public void EachContinentsMaximumScoreEarnsItsFullLevelAward()
+		{
+			using (Harness h = Launch(new GameCenterStandIn()))
+			{
+				int[] baseAwards = { 14, 24, 36, 57, 96 };
+				for (int continent = 0; continent < baseAwards.Length; continent++)
+				{
+					Game.InitSinglelane(continent);
+					Game.AwardPoints(Game.GetLevelMaxScore(continent + 1));
+					Assert.InRange(Game.LevelCompletedMoneyAward(), baseAwards[continent], baseAwards[continent] / 0.95f);
+				}
+			}
+		}
 	}
 }
