@@ -581,7 +581,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
 
     public byte[] UrlEncodeToBytes(string str)
     {
-        byte[] bytes = UTF8Encoding.UTF8.GetBytes(str);
+        byte[] bytes = UTF8Encoding.UTF8.GetBytes(WWW.EscapeURL(str));
         return bytes;
     }
 

@@ -343,7 +343,10 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
 		
 
 		
-		// Duplicates are not rejected, so adding the same view twice lists it twice.
+		// A view that already has a parent leaves that parent's list first, so it is listed once,
+		// after its new siblings.
+		if (impl.viewParent != null)
+			impl.viewParent.removeSubviewFromContainer(impl);
 		this.subviews.Add(impl);
 		UnityEngine.Debug.Log("Impl: " + impl);
 		UnityEngine.Debug.Log("ViewImpl.transform: " + this.transform);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -131,6 +132,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void XibColoursAndAlphaReadTheSameWhereTheDecimalSeparatorIsAComma()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			using (var h = AtAchievements())
+			{
+				try
+				{
+					CultureInfo.CurrentCulture = comma;
+					var shop = new ShopViewController();
+					UISystem.loadXIB("Shop.xib", shop);
+					h.Run("wait 0.1");
+					Assert.Equal(new Color(0, 127 / 255f, 1, 1), Tint(shop.topHeader));
+					Assert.Equal(0.5f, new UIBackgroundColor { value = "#FF8000:0.5" }.a);
+				}
+				finally
+				{
+					CultureInfo.CurrentCulture = culture;
+				}
+			}
+		}
+
+		[Fact]
 		public void ShowShopShowsShopXibsControllerWithItsThirtyFiveRows()
 		{
 			using (var h = AtAchievements())
@@ -247,12 +272,38 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TextFieldShowsTheTextTheParserGivesIt()
+		public void TextFieldShowsTheTextTheParserGivesItAndButtonAndTextFieldNoneWithoutProperties()
 		{
 			using (var h = AtAchievements())
 			{
 				var properties = new Dictionary<string, UIProperty> { { "textfield", new UIValue { value = "'Your name'" } } };
 				Assert.Equal("Your name", Text(TextField.alloc(properties).initWithFrame(Frame.make(0, 0, 100, 20))));
+				Assert.Equal("", Text(TextField.alloc().initWithFrame(Frame.make(0, 0, 100, 20))));
+				Assert.Equal("", Text(ui.Button.alloc().initWithFrame(Frame.make(0, 0, 100, 20))));
+			}
+		}
+
+		[Fact]
+		public void TheRootWindowIsMadeOnceAndAViewAddedUnderAnotherParentLeavesTheOldOne()
+		{
+			using (var h = AtAchievements())
+			{
+				ui.Window root = ui.Window.GetRoot();
+				UnityFacade.View first = ui.View.alloc().initWithFrame(Frame.make(0, 100, 40, 40));
+				UnityFacade.View second = ui.View.alloc().initWithFrame(Frame.make(200, 100, 40, 40));
+				UnityFacade.View moved = ui.View.alloc().initWithFrame(Frame.make(0, 0, 20, 20));
+				moved.getImpl()._setBackgroundImage("UIActivityIndicatorViewStyleGraySmall_0.png");
+				root.addSubview(first);
+				root.addSubview(second);
+				first.addSubview(moved);
+				second.addSubview(moved);
+				h.Run("wait 0.1");
+				Assert.DoesNotContain(Impl(moved), Impl(first).subviews);
+				List<GUIDraw> draws = GUI.LastFrame.ToList();
+				Assert.Single(draws, d => d.texture == "UIActivityIndicatorViewStyleGraySmall_0");
+				// There is one root window, the list's: hiding it hides the list too.
+				ui.Window.GetRoot().setVisible(false);
+				Assert.False(Object.FindObjectOfType<TableViewImpl>().ShouldBeRendered());
 			}
 		}
 

@@ -247,9 +247,9 @@ public float r {
 				string[] vals = value.Split(':');
 				val=vals[1];
 			}
-			// Parsed with the current culture. A string that does not parse throws
-			// FormatException.
-			return Single.Parse(val);			
+			// Parsed with a dot for the decimal point, as the parser writes it, whatever the
+			// culture. A string that does not parse throws FormatException.
+			return Single.Parse(val, System.Globalization.CultureInfo.InvariantCulture);			
 		}
 		
 		private byte[] StringToByteArrayFastest(string hex) {
@@ -270,9 +270,9 @@ public float r {
 		}
 		static public int GetHexVal(char hex) {
 		  int val = (int)hex;
-		  // Digits '0' to '9' (codes 48 to 57) subtract 48, and 'A' to 'F' subtract 55, giving 10
-		  // to 15. Lowercase letters do not map into that range.
-		  return val - (val < 58 ? 48 : 55);
+		  // Digits '0' to '9' (codes 48 to 57) subtract 48, 'A' to 'F' subtract 55 and 'a' to 'f'
+		  // subtract 87, giving 10 to 15.
+		  return val - (val < 58 ? 48 : val < 97 ? 55 : 87);
 		}
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Newtonsoft.Json;
 using System.Text;
+using System.Globalization;
 
 namespace UIData
 {
@@ -53,10 +54,10 @@ namespace UIData
 		}
 
 		/// <summary>
-		/// Step order: the version is checked first, then the object container is parsed into
-		/// records, flattened properties and connections, and only then are the root objects built.
-		/// The tree builders look names up through getObjectName, so the records must already be
-		/// loaded.
+		/// Step order: the version is checked first (unless _checkVersion is false), then the object
+		/// container is parsed into records, flattened properties and connections, and only then are
+		/// the root objects built. The tree builders look names up through getObjectName, so the
+		/// records must already be loaded.
 		/// </summary>
 		public static void exec (string _file, bool _checkVersion = true)
 		{
@@ -68,7 +69,9 @@ namespace UIData
 			XmlNode root = xmlList.Item(0);
 			
 			// 버전체크
-			checkVersion(root);
+			if (_checkVersion) {
+				checkVersion(root);
+			}
 
 			// traverse data
 			
@@ -958,7 +961,7 @@ namespace UIData
 				float alpha = 0.0f;
 				// If the alpha text does not parse, TryParse leaves the value at 0, so the view
 				// becomes fully transparent.
-				float.TryParse(((UIAlpha) properties["alpha"]).value, out alpha);
+				float.TryParse(((UIAlpha) properties["alpha"]).value, NumberStyles.Float, CultureInfo.InvariantCulture, out alpha);
 				view.alpha = alpha;
 			}else{
 				view.alpha = 1.0f;
@@ -1223,15 +1226,15 @@ namespace UIData
 			case "NSRGB":
 				//Get the rgb
 				string[] _color = System.Text.Encoding.UTF8.GetString(color).Split(' ');
-				string red = ((UInt16)(float.Parse(_color[0]) * 255)).ToString("X2");
-				string green = ((UInt16)(float.Parse(_color[1]) * 255)).ToString("X2");
-				string blue = ((UInt16)(float.Parse(_color[2]) * 255)).ToString("X2");
+				string red = ((UInt16)(float.Parse(_color[0], CultureInfo.InvariantCulture) * 255)).ToString("X2");
+				string green = ((UInt16)(float.Parse(_color[1], CultureInfo.InvariantCulture) * 255)).ToString("X2");
+				string blue = ((UInt16)(float.Parse(_color[2], CultureInfo.InvariantCulture) * 255)).ToString("X2");
 				// Each channel is written as two hex digits. For example, 255/127/0 becomes
 				// "#FF7F00".
 				colorString = "#"+(red.Length < 2 ? "0"+red : red) + ""+ (green.Length < 2 ? "0"+green : green)+ ""+ (blue.Length < 2 ? "0"+blue : blue) + "";
 				// A fourth number is taken as alpha and appended after a colon.
 				if (_color.Length == 4) {
-					colorString = colorString+":"+float.Parse(_color[3]);
+					colorString = colorString+":"+float.Parse(_color[3], CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
 				}
 				
 				break;
@@ -1239,10 +1242,10 @@ namespace UIData
 			case "NSCMYK":
 				//Get the cmyk
 				_color = System.Text.Encoding.UTF8.GetString(color).Split(' ');
-				float cyan = float.Parse(_color[0]);
-				float magenta = float.Parse(_color[1]);
-				float yellow = float.Parse(_color[2]);
-				float black = float.Parse(_color[3]);
+				float cyan = float.Parse(_color[0], CultureInfo.InvariantCulture);
+				float magenta = float.Parse(_color[1], CultureInfo.InvariantCulture);
+				float yellow = float.Parse(_color[2], CultureInfo.InvariantCulture);
+				float black = float.Parse(_color[3], CultureInfo.InvariantCulture);
 				
 				// The CMYK-to-RGB step is 1 - min(1, c*(1-k)+k), scaled to 255. For example, c=0.5
 				// and k=0.2 gives 1 - 0.6 = 0.4, which becomes 102.
@@ -1251,19 +1254,19 @@ namespace UIData
 				blue = ((UInt16)( (1 - Math.Min(1, yellow * (1 - black) + black)) * 255)).ToString("X2");
 				colorString = "#"+(red.Length < 2 ? "0"+red : red) + ""+ (green.Length < 2 ? "0"+green : green)+ ""+ (blue.Length < 2 ? "0"+blue : blue)+"";
 				if (_color.Length == 5) {
-					colorString = colorString+":"+float.Parse(_color[4]);
+					colorString = colorString+":"+float.Parse(_color[4], CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
 				}
 				break;
 
 			case "NSWhite":
 				_color = System.Text.Encoding.UTF8.GetString(color).Split(' ');
-				red = ((UInt16)(float.Parse(_color[0]) * 255)).ToString("X2");
+				red = ((UInt16)(float.Parse(_color[0], CultureInfo.InvariantCulture) * 255)).ToString("X2");
 
 				// A grey is written by repeating the single white level for red, green and blue.
 				colorString = "#"+(red.Length < 2 ? "0"+red : red) + ""+ (red.Length < 2 ? "0"+red : red)+ ""+ (red.Length < 2 ? "0"+red : red)+ "";
 				// A second number is taken as alpha.
 				if (_color.Length == 2) {
-					colorString = colorString+":"+float.Parse(_color[1]);
+					colorString = colorString+":"+float.Parse(_color[1], CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
 				}
 				break;
 			default:

@@ -68,10 +68,10 @@ namespace ui {
         }
 
         /// <summary>
-        /// properties must be non-null, because ContainsKey on null throws.
+        /// Empty when there are no properties or no "title".
         /// </summary>
         public string getTitle() {
-            if (!this.properties.ContainsKey("title")) return string.Empty;
+            if (this.properties == null || !this.properties.ContainsKey("title")) return string.Empty;
             try {
                 // The title has to be a UINormalTitle. Any other type fails the cast, and an empty
                 // string is returned.

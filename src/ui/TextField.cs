@@ -59,9 +59,9 @@ namespace ui
 		
 		public string getTitle()
 		{	
-			// Returns an empty string when "textfield" is missing or is not a UIValue. The parser
-			// wraps the text in single quotes, which are taken off.
-			if(!properties.ContainsKey("textfield")){
+			// Returns an empty string when there are no properties or "textfield" is missing or is
+			// not a UIValue. The parser wraps the text in single quotes, which are taken off.
+			if(properties == null || !properties.ContainsKey("textfield")){
 				return String.Empty;
 			}
 			

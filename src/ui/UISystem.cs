@@ -441,7 +441,11 @@ namespace ui
 			}			
 			
 			View vv = null;
-            // If initWithFrame returned null (Label and TableViewCell can), this throws.
+            // A label or cell whose initWithFrame returned null (Label and TableViewCell can) has
+            // logged why; like an unknown type it becomes a plain view, so the tree stays whole.
+            if (v == null) {
+                v = (View)View.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
+            }
             v.refId = viewData.id;
 			if(superView != null)
 			{

@@ -516,8 +516,10 @@ public class Window : View {
 
     static public Window GetRoot()
     {
-        // Each call allocates a new root window and overwrites the static field. Calling it twice
-        // creates two native windows.
+        // The root window is made once and kept until its native view is gone, as after a scene
+        // load; then the next call makes a new one.
+        if (rootWindow != null && (rootWindow.getImpl() as UnityEngine.Object) != null)
+            return rootWindow;
         rootWindow = Window.alloc (null);
 
         bool rotate = true;
