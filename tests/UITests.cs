@@ -299,8 +299,7 @@ namespace Tests
 				second.addSubview(moved);
 				h.Run("wait 0.1");
 				Assert.DoesNotContain(Impl(moved), Impl(first).subviews);
-				List<GUIDraw> draws = GUI.LastFrame.ToList();
-				Assert.Single(draws, d => d.texture == "UIActivityIndicatorViewStyleGraySmall_0");
+				Assert.Single(GUI.LastFrame, d => d.texture == "UIActivityIndicatorViewStyleGraySmall_0");
 				// There is one root window, the list's: hiding it hides the list too.
 				ui.Window.GetRoot().setVisible(false);
 				Assert.False(Object.FindObjectOfType<TableViewImpl>().ShouldBeRendered());
