@@ -39,7 +39,7 @@ public class Friend
 	}
 }
 
-public class SocialIntergration
+public class SocialIntegration
 {
 	public static void LoginToFacebook(string aFacebookApplicationId)
 	{
@@ -50,17 +50,17 @@ public class SocialIntergration
 	/// </summary>
 	public static Friend[] GetFacebookFriends()
 	{
-		List<Friend> textures = new List<Friend>();
+		List<Friend> friends = new List<Friend>();
 		
-		textures.Add(new Friend{ name = "1", uid = 1235 });
-		textures.Add(new Friend{ name = "4234", uid = 1234 });
-		textures.Add(new Friend{ name = "2", uid = 1237 });
-		textures.Add(new Friend{ name = "Tester", uid = 1225 });
-		textures.Add(new Friend{ name = "Alpha", uid = 1255 });
-		textures.Add(new Friend{ name = "Bravo", uid = 2225 });
-		textures.Add(new Friend{ name = "Charlie", uid = 7235 });
+		friends.Add(new Friend{ name = "1", uid = 1235 });
+		friends.Add(new Friend{ name = "4234", uid = 1234 });
+		friends.Add(new Friend{ name = "2", uid = 1237 });
+		friends.Add(new Friend{ name = "Tester", uid = 1225 });
+		friends.Add(new Friend{ name = "Alpha", uid = 1255 });
+		friends.Add(new Friend{ name = "Bravo", uid = 2225 });
+		friends.Add(new Friend{ name = "Charlie", uid = 7235 });
 		
-		return textures.ToArray(); 
+		return friends.ToArray(); 
 	}
 	
 	public static byte[] GetFacebookUsersProfilePicture(int aFacebookUserId)
