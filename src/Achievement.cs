@@ -93,8 +93,7 @@ public class SnakeCollectionAchievement : Achievement {
 
         // If every target is zero, considered_count stays 0 and the division is 0/0, which yields
         // NaN rather than a ratio.
-        var ratio = Mathf.Clamp01(accumulator / considered_count);
-		return ratio;
+        return Mathf.Clamp01(accumulator / considered_count);
 	}
 };
 

@@ -99,10 +99,7 @@ public class AchievementDisplay : MonoBehaviour {
 		float xPos = 480f/2;
 		float yPos = 0f;
 		
-		float relXPos = xPos;
-		float relYPos = yPos;
-		
-		Rect backrect = Rez.RectFrom480x320(relXPos, relYPos, w, h, true, true);
+		Rect backrect = Rez.RectFrom480x320(xPos, yPos, w, h, true, true);
 		backrect.x -= backrect.width/2;
 		// Slides the banner up by its own height as alpha drops to 0.
 		backrect.y -= backrect.height * (1-alpha);

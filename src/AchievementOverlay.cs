@@ -131,9 +131,7 @@ public class AchievementOverlay {
 	/// Pays the current award, then shows the next queued one, or null to close.
 	/// </summary>
 	public void DisplayNext() {
-		int coins = displayed.coinAward;
-
-		overlays.AddMoneyAward(coins);
+		overlays.AddMoneyAward(displayed.coinAward);
 		
 		bool last = (queue.Count == 0);
 		Display(last ? null : queue.Dequeue());
@@ -221,9 +219,9 @@ public class AchievementOverlay {
 		float coinHeight = 16 * relScale;
 		
 		int coinAward = displayed.coinAward;
-		string text2 = "+" + coinAward;
+		string awardText = "+" + coinAward;
 
-		Rect textRect = text.DrawTextLineMedium(1, x - coinWidth/2, y - 8 * relScale, 0.16f * relScale, text2, 0.5f, -1.5f);
+		Rect textRect = text.DrawTextLineMedium(1, x - coinWidth/2, y - 8 * relScale, 0.16f * relScale, awardText, 0.5f, -1.5f);
 
 		float coinXPos = textRect.x + textRect.width + 1f * relScale;
 		float coinYPos = textRect.y + textRect.height/2 - coinHeight/2 + 0.5f * relScale;
