@@ -166,7 +166,7 @@ public class AchievementSystem
     /// <summary>
     /// Builds the overview once; later calls log an error and return.
     /// </summary>
-    void CreateAchivementView()
+    void CreateAchievementView()
     {
         if (achievementOverview != null)
         {
@@ -194,7 +194,7 @@ public class AchievementSystem
         w.addSubview(achievementOverview.view, true);
         w.setVisible(true);
         
-        (achievementOverview.headerCloseButton as Button).AddClickAction(OnCloseButtonClicked);
+        achievementOverview.headerCloseButton.AddClickAction(OnCloseButtonClicked);
     }
 
     /// <summary>
@@ -204,7 +204,7 @@ public class AchievementSystem
     {
         if (achievementOverview == null)
         {
-            CreateAchivementView();
+            CreateAchievementView();
         }
     }
 
