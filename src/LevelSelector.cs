@@ -340,7 +340,7 @@ public class LevelSelector : MenuScreen {
 	static Rect MakeRect(int x, int y, int w, int h) {
 		// Turns a 960x640 top-left y into a bottom edge by adding h; with w and h of 0 it only
 		// converts a point.
-		return Rez.RectFrom480x320Bordered((float)x / 2f, (float)y / 2f + (float)h / 2f, (float)w / 2f, (float)h / 2f, true, false);
+		return Rez.RectFrom480x320Bordered(x / 2f, y / 2f + h / 2f, w / 2f, h / 2f, true, false);
 	}
 
 	void DrawWorldTourTitle(int titleIndex) {
@@ -352,10 +352,10 @@ public class LevelSelector : MenuScreen {
 	}
 
 	void DrawContinentBadge(int levelId, Texture2D badgeTex) {
-		int highscore = Persistent.GetDisplayedRating(levelId);
+		int rating = Persistent.GetDisplayedRating(levelId);
 		Rect r = GetBadgeRect(levelId);
 		DrawBadge(r, badgeTex);
-		DrawStars(r, highscore);
+		DrawStars(r, rating);
 
 		int questState = TreasureQuests.GetQuestState();
 		if (questState != TreasureQuests.StateNone) {
@@ -424,27 +424,27 @@ public class LevelSelector : MenuScreen {
 			bool friendWins = friendScore > myScore;
 			Color friendColor = friendWins ? text.BaseColor() : friendWorseColor;
 
-			float scale2 = 0.5f * Rez.BorderedScale();
+			float halfScale = 0.5f * Rez.BorderedScale();
 			string friendText = game.friendScoreValues[levelId].ToString();
 			float friendX = scoreRect.x;
-			float friendY = badgeRect.y + badgeRect.height + 32f * scale2;
+			float friendY = badgeRect.y + badgeRect.height + 32f * halfScale;
 			
-			text.DrawTextLineSmall(friendColor, friendX, friendY, 0.210f * scale2, friendText, 1f, 1f);
+			text.DrawTextLineSmall(friendColor, friendX, friendY, 0.210f * halfScale, friendText, 1f, 1f);
 		}
 	}
 
 	private void DrawWorldTourBadge() {
 		int numStarsPerBadge = starsTextures.Length;
-		int highscore = Persistent.GetDisplayedRating(Game.levelIdMultilane);
+		int rating = Persistent.GetDisplayedRating(Game.levelIdMultilane);
 		// Each badge holds starsTextures.Length stars. With 3 stars, rating 4 gives badge 1 with 1
 		// star, and rating 0 gives badge 0 with no stars.
-		int badgeIndex = Mathf.Max(0, Mathf.FloorToInt((float) (highscore - 1) / (float) numStarsPerBadge));
-		int starsVisible = highscore == 0 ? 0 : (highscore - 1) % numStarsPerBadge + 1;
+		int badgeIndex = Mathf.Max(0, Mathf.FloorToInt((float) (rating - 1) / numStarsPerBadge));
+		int starsVisible = rating == 0 ? 0 : (rating - 1) % numStarsPerBadge + 1;
 
 		Rect r = GetBadgeRect(Game.levelIdMultilane);
 		DrawBadge(r, worldTourBadges[badgeIndex]);
 		DrawStars(r, starsVisible);
-		DrawWorldTourTitle(highscore);
+		DrawWorldTourTitle(rating);
 	}
 
 	void DrawWorldTourButton() {
@@ -518,7 +518,7 @@ public class LevelSelector : MenuScreen {
 		int bottomEdge = badgeBottomCorners[levelId];
 		// Centre of an 84x84 badge in 480 space, with y flipped to measure from the bottom: 21 is
 		// half of 42.
-		return new Vector2((float)leftEdge / 2f + 21f, 320f - (float)bottomEdge / 2f - 21f);
+		return new Vector2(leftEdge / 2f + 21f, 320f - bottomEdge / 2f - 21f);
 	}
 
 	static Rect GetBadgeRect(int levelId) {
