@@ -176,11 +176,10 @@ public class RatingOverlay : MonoBehaviour {
 		float ratingTime = this.animationDuration;
 		float normalizedTime = Mathf.Clamp01(displayTime / ratingTime);
 		// Fractional starValue drives the partial growth of the star currently being filled.
-		float starValue = Mathf.Lerp((float) this.displayed, (float) this.obtained, 
+		float starValue = Mathf.Lerp(this.displayed, this.obtained, 
 			normalizedTime);
 
-		float scaledTimer = this.displayTimer;
-		float fadeIn = Mathf.Clamp01(scaledTimer / this.fadeInDuration);
+		float fadeIn = Mathf.Clamp01(this.displayTimer / this.fadeInDuration);
 
 		float fadeOutTime = this.displayTimer - this.fadeOutDelay;
 		float fadeOut = 1f - Mathf.Clamp01(fadeOutTime / this.fadeOutDuration);
@@ -264,7 +263,7 @@ public class RatingOverlay : MonoBehaviour {
 				Texture2D missingTex = isLevel ? this.starHiddenTex : this.badgesHiddenTex;
 				// Centres the row on offset.x: with 5 stars the factor is 2, so the columns sit at
 				// -2 to +2 frames.
-				float offsetFactor = (float) RatingOverlay.starsPerRow / 2.0f - 0.5f;
+				float offsetFactor = RatingOverlay.starsPerRow / 2.0f - 0.5f;
 				float x = offset.x + frame.x * (i - offsetFactor);
 				float y = offset.y + frame.y * r;
 				DrawCentered(missingTex, baseOpacity, x, y, size.x, size.y);
