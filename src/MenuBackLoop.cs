@@ -30,8 +30,8 @@ public class MenuBackLoop : MonoBehaviour
 	{
 		fadeOutTimer += Time.deltaTime;
 		float fadeOutRatio = fadeOutTimer / fadeOutDuration;
-		float f = Mathf.Clamp01(fadeOutRatio);
-		loopSound.volume = 1f - f;
+		float fadedOut = Mathf.Clamp01(fadeOutRatio);
+		loopSound.volume = 1f - fadedOut;
 	}
 	
 	public void PlayLoop()

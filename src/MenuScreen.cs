@@ -108,8 +108,8 @@ public abstract class MenuScreen : MonoBehaviour {
 		float fadeInOpacity = Mathf.Clamp01(fadeInRatio);
 		TryDrawFadeOverlay(1f - fadeInOpacity, blackTexture);
 		float fadeOutRatio = sceneFadeOutTimer / this.sceneFadeOutDuration;
-		float f = Mathf.Clamp01(fadeOutRatio);
-		TryDrawFadeOverlay(f, blackTexture);
+		float fadeOutOpacity = Mathf.Clamp01(fadeOutRatio);
+		TryDrawFadeOverlay(fadeOutOpacity, blackTexture);
 	}
 
 	protected void TryDrawFadeOverlay(float opacity, Texture tex) {
