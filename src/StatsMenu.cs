@@ -175,9 +175,6 @@ public class StatsMenu : MenuScreen {
 		int columnCount = 5;
 		int rowCount = 3;
 		
-		// Column count used to centre the grid: -5/2 shifts five columns left of x=240.
-		int odd = 5;
-		
 		int length = portraits.Length;
 		
 		
@@ -186,28 +183,28 @@ public class StatsMenu : MenuScreen {
 			int column = i % columnCount;
 			int row = i / columnCount;
 			
-			int oldSnakeIndex = portraitOrder[i];
-			int oldTypeIndex = typeOrder[i];
+			int portraitIndex = portraitOrder[i];
+			int typeIndex = typeOrder[i];
 			
 			// Each cell is 72 units wide, 64 plus 4 of padding per side; column 0 starts at
 			// 240-180=60.
-			float relXPos = 240 + (-odd/2f + column) * (2 * xOffs + width);
+			float relXPos = 240 + (-columnCount/2f + column) * (2 * xOffs + width);
 			
 			float y = 32 + row * (2 * yOffs + height) - 16.0f;
 
 			Rect r = Rez.RectFrom480x320Bordered (relXPos + xOffs, y,
 			                           width, height, true, true);
 
-			GUI.DrawTexture(r, portraits[oldSnakeIndex]);
+			GUI.DrawTexture(r, portraits[portraitIndex]);
 			
-			int foundCount = Persistent.GetSnakeTypeCaught(oldTypeIndex);
+			int foundCount = Persistent.GetSnakeTypeCaught(typeIndex);
 			
 			// Count is centred horizontally and sits just above the portrait's bottom edge.
-			Rect count = Rez.RectFrom480x320Bordered (
+			Rect countRect = Rez.RectFrom480x320Bordered (
 					relXPos + xOffs + width/2, y + height - 3,
 					width, height, true, true);
 
-			text.DrawTextLineMedium(1, count.x, count.y, 0.16f * relScale,
+			text.DrawTextLineMedium(1, countRect.x, countRect.y, 0.16f * relScale,
 					foundCount.ToString(), 0.5f, 1);
 		}
 	}
