@@ -51,7 +51,7 @@ public class AtlasLoader : MonoBehaviour
 	void LoadTextureAndPrepareForUse () 
 	{
 		// The texture and the JSON share the same Resources name and differ only in asset type.
-		var texture = (Texture)Resources.Load(atlasName, typeof(Texture)) as Texture;
+		var texture = Resources.Load(atlasName, typeof(Texture)) as Texture;
 		
 		if (texture == null) 
 			Debug.Log("UI texture is being autoloaded and it doesn't exist. \nCannot find texturePackerConfigName: " + atlasName);
