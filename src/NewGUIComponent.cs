@@ -166,8 +166,7 @@ return true;
         float width = size.x;
         float height = size.y;
 
-        Rect r = new Rect(x, y, width, height);
-        return r;
+        return new Rect(x, y, width, height);
     }
 
     /// <summary>
