@@ -248,25 +248,24 @@ public class TextRenderer : MonoBehaviour
     Debug.LogError("Unknown char: \"" + c + "\" numericValue: " + char.GetNumericValue(c));
   }
 
-  private float TextWidth(string txt, float[] uvWidths, float offset, float spacing)
+  private float TextWidth(string txt, float[] uvWidths, float spacing, float offset)
   {
-    // Called with spacing and offset swapped from the parameter names, so the spacing value is
-    // applied once at the start and the offset value after every glyph.
+    // The spacing is applied once at the start and the offset after every glyph.
     float totalwidth = offset + spacing;
 
-    foreach (char y in txt)
+    foreach (char c in txt)
     {
-      int index = GetCharIndexOf(y, uvWidths.Length-1);
+      int index = GetCharIndexOf(c, uvWidths.Length-1);
 
       if (index == -1)
       {
-        LogUnknownChar(y);
+        LogUnknownChar(c);
         continue;
       }
 
-      float xpos = uvWidths[index] / 683f; // 683 = tex2d.width
+      float charWidth = uvWidths[index] / 683f; // 683 = tex2d.width
 
-      totalwidth += xpos + spacing;
+      totalwidth += charWidth + offset;
     }
 
     return totalwidth;
