@@ -193,11 +193,9 @@ public class TextRenderer : MonoBehaviour
     // Height is one atlas row scaled, less 30 units of padding per scale.
     float sizeY = scale * maxY / charsperline - 30 * scale;
 
-    float normJstX = jstX;
-    float normJstY = jstY;
     // jstX of 0.5 centres, e.g. width 100 at posX 200 starts at 150.
-    float x = posX - normJstX * sizeX;
-    float y = posY - normJstY * sizeY;
+    float x = posX - jstX * sizeX;
+    float y = posY - jstY * sizeY;
     
     Rect region = new Rect(x, y, sizeX, sizeY);
 
