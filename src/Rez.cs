@@ -23,7 +23,7 @@ public class Rez {
    {
       return RectFrom480x320Bordered(
          0, 0,
-         480, 320, true, true
+         targetWidth, targetHeight, true, true
       );
    }
 
