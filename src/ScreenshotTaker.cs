@@ -28,13 +28,13 @@ public class ScreenshotTaker : MonoBehaviour {
    /// </summary>
    string CreateFileName()
    {
-      int num = 1;
-      string typ = ".png";
-      string fileName = path + typ;
+      int number = 1;
+      string extension = ".png";
+      string fileName = path + extension;
       while(File.Exists(fileName))
       {
-         fileName = path + num + typ;
-         num++;
+         fileName = path + number + extension;
+         number++;
       }
       return fileName;
    }
