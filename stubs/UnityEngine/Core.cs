@@ -428,8 +428,7 @@ namespace UnityEngine
 				GameObject copy = CloneGameObject(comp.gameObject, place);
 				return copy.components[comp.gameObject.components.IndexOf(comp)];
 			}
-			var clone = (Object)original.GetType().GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
-			return clone;
+			return (Object)original.GetType().GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
 		}
 
 		static GameObject CloneGameObject(GameObject source, Action<Transform> place)
