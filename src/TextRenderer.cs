@@ -193,11 +193,9 @@ public class TextRenderer : MonoBehaviour
     // Height is one atlas row scaled, less 30 units of padding per scale.
     float sizeY = scale * maxY / charsperline - 30 * scale;
 
-    float normJstX = jstX;
-    float normJstY = jstY;
     // jstX of 0.5 centres, e.g. width 100 at posX 200 starts at 150.
-    float x = posX - normJstX * sizeX;
-    float y = posY - normJstY * sizeY;
+    float x = posX - jstX * sizeX;
+    float y = posY - jstY * sizeY;
     
     Rect region = new Rect(x, y, sizeX, sizeY);
 
@@ -248,25 +246,24 @@ public class TextRenderer : MonoBehaviour
     Debug.LogError("Unknown char: \"" + c + "\" numericValue: " + char.GetNumericValue(c));
   }
 
-  private float TextWidth(string txt, float[] uvWidths, float offset, float spacing)
+  private float TextWidth(string txt, float[] uvWidths, float spacing, float offset)
   {
-    // Called with spacing and offset swapped from the parameter names, so the spacing value is
-    // applied once at the start and the offset value after every glyph.
+    // The spacing is applied once at the start and the offset after every glyph.
     float totalwidth = offset + spacing;
 
-    foreach (char y in txt)
+    foreach (char c in txt)
     {
-      int index = GetCharIndexOf(y, uvWidths.Length-1);
+      int index = GetCharIndexOf(c, uvWidths.Length-1);
 
       if (index == -1)
       {
-        LogUnknownChar(y);
+        LogUnknownChar(c);
         continue;
       }
 
-      float xpos = uvWidths[index] / 683f; // 683 = tex2d.width
+      float charWidth = uvWidths[index] / 683f; // 683 = tex2d.width
 
-      totalwidth += xpos + spacing;
+      totalwidth += charWidth + offset;
     }
 
     return totalwidth;
