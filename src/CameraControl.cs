@@ -543,22 +543,22 @@ public class CameraControl : PlayerControl.Walker
 			encounterMode = SlowdownMode.BezierTime;
 		}
 		if (encounterMode == SlowdownMode.BezierSpace) {
-			Transform spider = Camera.main.transform;
+			Transform cam = Camera.main.transform;
 			Transform anchor = e.snake.cameraAnchor;
-			camParent = spider.parent;
-			camLocPos = spider.localPosition;
-			camLocRot = spider.localEulerAngles;
-			camLocScl = spider.localScale;
-			Vector3 spiderPos = spider.transform.position;
+			camParent = cam.parent;
+			camLocPos = cam.localPosition;
+			camLocRot = cam.localEulerAngles;
+			camLocScl = cam.localScale;
+			Vector3 camPos = cam.transform.position;
 			Vector3 anchorPos = anchor.transform.position;
-			Vector3 spiderRot = spider.transform.eulerAngles;
+			Vector3 camRot = cam.transform.eulerAngles;
 			Vector3 anchorRot = anchor.transform.eulerAngles;
 			Vector3 travelVel = displacement / Time.deltaTime;
 			// The tangent is capped at three times the straight distance to keep the curve from
 			// overshooting the anchor.
-			float travelMax = 3 * (anchorPos - spiderPos).magnitude;
+			float travelMax = 3 * (anchorPos - camPos).magnitude;
 
-			ScaledBezier bm = ComputeBezierSlowdown(spiderPos, spiderRot, anchorPos, anchorRot, travelVel, travelMax);
+			ScaledBezier bm = ComputeBezierSlowdown(camPos, camRot, anchorPos, anchorRot, travelVel, travelMax);
 			encounterCurve = bm.curve;
 			encounterDur = bm.duration;
 			state.enabled = false;
@@ -613,12 +613,12 @@ public class CameraControl : PlayerControl.Walker
 	private ScaledBezier ComputeBezierSlowdown(float pos, float dst, float vel, float dif) {
 		// Endpoints
 		var ep_position = new Vector3(pos, 0, 0);
-		var ep_rotation = new Vector3(dst, 0, 0);
+		var ep_destination = new Vector3(dst, 0, 0);
 		// Tangents
 		var tan_velocity = new Vector3(vel, 0, 0);
 		var tan_max = 3 * Mathf.Abs(dif);
 		var noVel = Vector3.zero;
-		return ComputeBezierSlowdown(ep_position, noVel, ep_rotation, noVel, tan_velocity, tan_max);
+		return ComputeBezierSlowdown(ep_position, noVel, ep_destination, noVel, tan_velocity, tan_max);
 	}
 
 	private ScaledBezier ComputeBezierSlowdown(Vector3 pos, Vector3 rot1, Vector3 dst, Vector3 rot2, Vector3 vel, float maxTangLen) {
@@ -643,9 +643,9 @@ public class CameraControl : PlayerControl.Walker
 		var noRot = Vector3.zero;
 		// Endpoints
 		var ep_position = new LinePath.BezierControl(pos, rot1, tan_velocity, noRot);
-		var ep_rotation = new LinePath.BezierControl(dst, rot2, tan_dst, noRot);
+		var ep_destination = new LinePath.BezierControl(dst, rot2, tan_dst, noRot);
 
-		var bm = new LinePath.BezierCurve(ep_position, ep_rotation);
+		var bm = new LinePath.BezierCurve(ep_position, ep_destination);
 		// With zero velocity the scale is 0/0, so slowDownDuration is used instead.
 		if (tanlen != 0) {
 			return new ScaledBezier(scale, bm);
@@ -712,11 +712,11 @@ public class CameraControl : PlayerControl.Walker
 	public enum SlowdownMode { SimpleTime, BezierTime, BezierSpace, None }
 
 	private void ResetCameraPanning() {
-		Transform spider = Camera.main.transform;
-		spider.parent = camParent;
-		spider.localPosition = camLocPos;
-		spider.localEulerAngles = camLocRot;
-		spider.localScale = camLocScl;
+		Transform cam = Camera.main.transform;
+		cam.parent = camParent;
+		cam.localPosition = camLocPos;
+		cam.localEulerAngles = camLocRot;
+		cam.localScale = camLocScl;
 	}
 
 	private void CleanupEncounters() {
@@ -768,8 +768,8 @@ public class CameraControl : PlayerControl.Walker
 		if (!touched) {
 			// After release the ring blinks between the warning tint and transparent in 0.25 s
 			// steps.
-			bool test = (Mathf.FloorToInt(releasedTime / 0.25f) % 2 == 0);
-			if (test && !pauseFingerPrintAnimation) {
+			bool blinkOn = (Mathf.FloorToInt(releasedTime / 0.25f) % 2 == 0);
+			if (blinkOn && !pauseFingerPrintAnimation) {
 				ringTint = crosshairTintWarn;
 			}
 		}
