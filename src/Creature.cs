@@ -263,9 +263,9 @@ public abstract class Creature : MonoBehaviour
 		float reachedAlpha = Mathf.Clamp01(reachedTimer * 3);
 		float openness = Mathf.Clamp01(opacity);
 
-		float base_ = 0.2f;
+		float baseVolume = 0.2f;
 		// Example: a scare chance of 0.5 gives 0.2 + 0.8 * 0.5 = 0.6 of full volume.
-		float scaleFactor = base_ + (1f - base_) * scareAlpha;
+		float scaleFactor = baseVolume + (1f - baseVolume) * scareAlpha;
 		float intensity = scaleFactor * reachedAlpha * openness;
 
 		GetFightLoop().volume = intensity;
@@ -512,9 +512,9 @@ public abstract class Creature : MonoBehaviour
 			
 			// The attack fires when the roll exceeds ScareChance, so a scare happens with
 			// probability ScareChance. The tenth action always attacks.
-			bool randomScare = Random.Range(0f, 1f) > ScareChance();
+			bool randomAttack = Random.Range(0f, 1f) > ScareChance();
 			bool tooManyActions = numActions >= maxNumActions;
-			bool shouldAttack = randomScare || tooManyActions;
+			bool shouldAttack = randomAttack || tooManyActions;
 
 			if(shouldAttack)
 			{
@@ -690,12 +690,12 @@ public abstract class Creature : MonoBehaviour
 		// Returns real seconds since the animation passed scareThreshold of its length. Example:
 		// length 1, speed 1, time 0.5 gives 0.5 - 0.3 = 0.2. It needs waitingAnimation set and a
 		// nonzero speed.
-		float duration = waitingAnimation.time;
+		float elapsed = waitingAnimation.time;
 		float length = waitingAnimation.length;
 		float speed = waitingAnimation.speed;
 
 		float threshold = scareThreshold * length / speed;
-		float realTimer = duration / speed;
+		float realTimer = elapsed / speed;
 
 		return realTimer - threshold;
 	}
@@ -825,11 +825,8 @@ public abstract class Creature : MonoBehaviour
 
 	private void UpdateAttackDuration()
 	{
-		float aggresDurationMax = attackDurationMin;
-		float aggresDurationMin = attackDurationMax;
-		
 		// Higher risk gives shorter attacks: risk 0 gives 1 s and risk 1 gives 0.25 s.
-		attackDuration = Mathf.Lerp(aggresDurationMin, aggresDurationMax, GetRiskAlpha());
+		attackDuration = Mathf.Lerp(attackDurationMax, attackDurationMin, GetRiskAlpha());
 	}
 
 	#endregion
