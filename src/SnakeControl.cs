@@ -103,7 +103,7 @@ public class SnakeControl : Creature {
 		TryPlaySound(mediaInstance.wakeupSound);
 		
 		// The delay is given in samples; 22050 equals half a second at 44.1 kHz.
-		mediaInstance.scareEffectSoundWakeup.Play((ulong)22050f);
+		mediaInstance.scareEffectSoundWakeup.Play(22050);
 		
 		PlayWakeupAnimation();
 	}
@@ -124,9 +124,9 @@ public class SnakeControl : Creature {
 		float secondsBeforeEnd = 0.2f;
 		// Fraction of the attack clip at which the end sound starts, e.g. a 1 second clip gives
 		// 0.8.
-		float finishSeconds = 1 - secondsBeforeEnd/actualAnimationDuration;
+		float finishFraction = 1 - secondsBeforeEnd/actualAnimationDuration;
 		
-		if(!IsWaitingForAnimation(finishSeconds))
+		if(!IsWaitingForAnimation(finishFraction))
 			if(!hasPlayedEndAttack){
 				TryPlaySound(mediaInstance.attackEndSound);
 				
@@ -135,9 +135,9 @@ public class SnakeControl : Creature {
 		
 		
 		float secondsBeforeScare = 0.28f;
-		float scaringSeconds = 1 - secondsBeforeScare/actualAnimationDuration;
+		float scaringFraction = 1 - secondsBeforeScare/actualAnimationDuration;
 		
-		if(!IsWaitingForAnimation(scaringSeconds))
+		if(!IsWaitingForAnimation(scaringFraction))
 			if(!hasPlayedEndScareEffect){
 				TryPlaySound(mediaInstance.scareEffectSoundBite);
 				
@@ -194,9 +194,9 @@ public class SnakeControl : Creature {
 			float time = snakeAni[mouthAniName].normalizedTime;
 			
 			// While the mouth clip is mid-motion, aggravation is not advanced.
-			bool valid = time > 0 && time < 1;
+			bool midMotion = time > 0 && time < 1;
 			
-			if(valid) return;
+			if(midMotion) return;
 		}
 		
 		base.SimulateAggravation();
@@ -229,9 +229,9 @@ public class SnakeControl : Creature {
 		if(snakeAni[mouthAniName] != null){
 			float time = snakeAni[mouthAniName].normalizedTime;
 			
-			bool valid = time > 0 && time < 1;
+			bool midMotion = time > 0 && time < 1;
 			
-			if(valid) return;
+			if(midMotion) return;
 		}
 		
 		// Provocation shortens only the closed period, up to twice as fast at full provocation.
