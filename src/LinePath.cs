@@ -197,10 +197,8 @@ public class LinePath:MonoBehaviour {
       rotTang1 = rotTang2;
     }
     // Add last curve
-    Vector3 zPos1 = zeroPosTang;
-    Vector3 zRot1 = zeroRotTang;
     BezierControl cf1 = new BezierControl(prev, posTang1, rotTang1);
-    BezierControl cf2 = new BezierControl(curr, zPos1, zRot1);
+    BezierControl cf2 = new BezierControl(curr, zeroPosTang, zeroRotTang);
     curves.Add(new BezierCurve(cf1, cf2));
 
     return curves.ToArray();

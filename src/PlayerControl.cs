@@ -177,8 +177,6 @@ public class PlayerControl : MonoBehaviour {
 	/// 0.4 and 0.6.
 	/// </summary>
 	private void UpdateSearchAudioVolume(){
-		float encounterAlpha = this.encounterAlpha;
-		
 		float kSeconds = 0.5f;
 		float alpha = Mathf.Clamp01(encounterResetTimer/kSeconds);
 		alpha = Mathf.Lerp(encounterAlpha, 1, alpha);
