@@ -27,7 +27,7 @@ public class AnimationUtil {
 	}
 
 	public static bool IsWaitingForAnimation (AnimationState state, float threshold) {
-		return (bool)state  &&  AnimationIsPlaying(state, threshold);
+		return state  &&  AnimationIsPlaying(state, threshold);
 	}
 
 	public static string RandomAnimation (string[] names) {

@@ -37,7 +37,7 @@ public class CurveSampler : MonoBehaviour {
 		
 		// Alpha runs from 0 up to (maxSamples-1)/maxSamples, so the clip's end is never sampled;
 		// with 100 samples the last is 0.99.
-		float alpha = (float)sampleFrame / (float)maxSamples;
+		float alpha = (float)sampleFrame / maxSamples;
 		Debug.Log("Alpha: "+alpha);
 		
 		animation[animName].enabled = true;
