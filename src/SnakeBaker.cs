@@ -19,14 +19,14 @@ public class SnakeBaker : MonoBehaviour {
 			
 			// With childprefix set, position, rotation and scale come from the matching grandchild
 			// instead.
-			Transform instance = FindChild(t);
+			Transform source = FindChild(t);
 			
 			GameObject snakeObject = Instantiate(prefab) as GameObject;
 			Transform snakeTransform = snakeObject.GetComponent<Transform>();
 			snakeTransform.parent = transform;
-			snakeTransform.localScale = instance.localScale;
-			snakeTransform.position = instance.position;
-			snakeTransform.rotation = instance.rotation;
+			snakeTransform.localScale = source.localScale;
+			snakeTransform.position = source.position;
+			snakeTransform.rotation = source.rotation;
 			
 			snakeTransform.name = t.name;
 			
