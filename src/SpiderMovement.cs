@@ -146,11 +146,11 @@ public class SpiderMovement : MonoBehaviour
     float pitchAdjustingCosine = realWorldSpaceDistance * Mathf.Cos(Vector3.Angle(vectorToPoint, planeForward) * Mathf.Deg2Rad);
     
     // NOTE: this is the destination for the spider movement and needs to be clamped for movement purposes
-    Vector2 vectorToPointClipped = new Vector2(yawAdjustingCosine, pitchAdjustingCosine);
+    Vector2 vectorToPointOnPlane = new Vector2(yawAdjustingCosine, pitchAdjustingCosine);
 
     // The target is kept on the web; destinationOutside still records that the pointer lay beyond
     // it.
-    destination = Vector2.ClampMagnitude(vectorToPointClipped, webRadius);
+    destination = Vector2.ClampMagnitude(vectorToPointOnPlane, webRadius);
     destinationOutside = realWorldSpaceDistance > webRadius;
   }
   
