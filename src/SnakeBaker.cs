@@ -21,7 +21,7 @@ public class SnakeBaker : MonoBehaviour {
 			// instead.
 			Transform source = FindChild(t);
 			
-			GameObject snakeObject = Instantiate(prefab) as GameObject;
+			GameObject snakeObject = Instantiate(prefab);
 			Transform snakeTransform = snakeObject.GetComponent<Transform>();
 			snakeTransform.parent = transform;
 			snakeTransform.localScale = source.localScale;

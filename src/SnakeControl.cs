@@ -355,7 +355,7 @@ public class SnakeControl : Creature {
 	
 	private void CreateMediaInstance(){
 		if(mediaInstance != null) return;
-		mediaInstance = (SnakeMedia)Object.Instantiate(media);
+		mediaInstance = Object.Instantiate(media);
 		mediaInstance.transform.parent = transform;
 		mediaInstance.transform.localPosition = Vector3.zero;
 	}

@@ -18,8 +18,7 @@ public class SnakeEvent : MonoBehaviour {
 	public void Spawn (){
 		if (snake == null) {
 			int prefabId = Random.Range(0,prefabs.Length);
-			Object go = Object.Instantiate(prefabs[prefabId]);
-			snake = go as Creature;
+			snake = Object.Instantiate(prefabs[prefabId]);
 			
 			if(!isSpiderEvent){
 				

@@ -188,7 +188,7 @@ public class SpiderControl : Creature
 		// Runs once per creature; later spawns reuse the same media object.
 		if (mediaInstance != null) { return; }
 		
-		mediaInstance = Instantiate(mediaPrefab) as SpiderMedia;
+		mediaInstance = Instantiate(mediaPrefab);
 		// Zeroed after reparenting, so the media sits on this transform.
 		mediaInstance.transform.parent = transform;
 		mediaInstance.transform.localPosition = Vector3.zero;
