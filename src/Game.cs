@@ -661,7 +661,7 @@ public class Game : MonoBehaviour
 			"caught500",
 			"caught1000",
 		};
-		int[] collectorIconProfessions = new int[] {
+		int[] collectorCoinAwards = new int[] {
 			5, 10, 20, 40, 60, 100
 		};
 		int[] collectionEncounterCounts = new int[] {
@@ -672,10 +672,10 @@ public class Game : MonoBehaviour
 			string codeName = "TheCollector" + encounterCount;
 			int[] encounters = new int[Game.NumSnakeTypes];
 			encounters[0] = encounterCount;
-			int professions = collectorIconProfessions[i];
+			int coinAward = collectorCoinAwards[i];
 			string description = "Caught " + encounterCount + " snakes";
 			string longDescription = collectorIconBaseNames[i];
-			achievements.Add(new SnakeCollectionAchievement(codeName, encounters, description, longDescription, professions));
+			achievements.Add(new SnakeCollectionAchievement(codeName, encounters, description, longDescription, coinAward));
 		}
 		
 		//The <SnakeType> Collector: western rattlesnakes quest achievements
@@ -709,7 +709,7 @@ public class Game : MonoBehaviour
 			-1,
 			10, 10, 15, 15, 20, 20, 25, 25, 30, 30
 		};
-		int[] snakespertypeProfessions = {
+		int[] snakespertypeCoinAwards = {
 			-1,
 			10, 10, 12, 12, 14, 14, 16, 16, 18, 18
 		};
@@ -717,13 +717,13 @@ public class Game : MonoBehaviour
 			int quota = snakespertypeQuotas[i];
 			string snakeName = creatureNames[i];
 			string codeName = snakespertypeIconBaseNames[i];
-			int professions = snakespertypeProfessions[i];
+			int coinAward = snakespertypeCoinAwards[i];
 			
 			int[] encounters = new int[Game.NumSnakeTypes];
 			encounters[i] = quota;
 			string description = "" + quota + " " + snakeName + "s";
 			string longDescription = snakespertypeIconRegionsBaseNames[i];
-			achievements.Add(new SnakeCollectionAchievement(codeName, encounters, description, longDescription, professions)); 
+			achievements.Add(new SnakeCollectionAchievement(codeName, encounters, description, longDescription, coinAward)); 
 		}
 		
 		string[] continentSpotterIconBaseNames = new string[] {
@@ -733,24 +733,24 @@ public class Game : MonoBehaviour
 			"10SpidersAsia",
 			"10SpidersAustralia",
 		};
-		int[] spotterTargetSpecies = {
+		int[] spotterEncounterCounts = {
 			10, 10, 10, 10, 10
 		};
 		int[] spotterCreatureIds = {
 			     10, 11, 12, 13, 14
 		};
-		int[] spotterProfessions = {
+		int[] spotterCoinAwards = {
 			10, 12, 14, 16, 18
 		};
 		string[] regionSnakeIconBaseNames = {
 			"10snakesNA", "10snakesSA", "10snakesAF", "10snakesAS", "10snakesAU", 
 		};
 		for (int i = 0; i < continentSpotterIconBaseNames.Length; ++i) {
-			int encounterCount = spotterTargetSpecies[i];
+			int encounterCount = spotterEncounterCounts[i];
 			int creatureId = spotterCreatureIds[i]+1;
 			string creatureName = creatureNames[creatureId];
 			string codeName = continentSpotterIconBaseNames[i];
-			int professions = spotterProfessions[i];
+			int coinAward = spotterCoinAwards[i];
 			
 			int[] encounters = new int[Game.NumSnakeTypes];
 			encounters[creatureId] = encounterCount;
@@ -758,7 +758,7 @@ public class Game : MonoBehaviour
 			string description = "" + encounterCount + " " + creatureName + "s";
 			string longDescription = regionSnakeIconBaseNames[i];
 			
-			achievements.Add(new SnakeCollectionAchievement(codeName, encounters, description, longDescription, professions));
+			achievements.Add(new SnakeCollectionAchievement(codeName, encounters, description, longDescription, coinAward));
 		}
 		
 		
@@ -812,38 +812,38 @@ public class Game : MonoBehaviour
 			"perfectAS",
 			"perfectAU"
 		};
-		int[] perfectProfessions = {
+		int[] perfectCoinAwards = {
 			100, 20, 20, 20, 20, 20
 		};
 		for (int i = 0; i < AllLevelIds.Length; ++i) {
 			string achievementCodeName = "Perfect" + levelAchievemntNames[i];
 			int levelId = AllLevelIds[i];
-			int levelProfessions = perfectProfessions[i];
+			int levelCoinAward = perfectCoinAwards[i];
 			string iconName = perfectAchievementIconNames[i];
 			
 			achievements.Add(
-				new PerfectPlayAchievement(achievementCodeName, levelId, iconName, levelProfessions)
+				new PerfectPlayAchievement(achievementCodeName, levelId, iconName, levelCoinAward)
 			);
 		}
 
 		string completedPlayAchevementCodeName = "AroundTheWorldTour";
 		int completedPlayAchevementLevelId = levelIdMultilane;
 		string completedPlayAchevementIcon = "aroundTheWorld";
-		int completedPlayAchevementProfessions = 50;
+		int completedPlayAchevementCoinAward = 50;
 		achievements.Add(
-			new CompletedPlayAchievement(completedPlayAchevementCodeName, completedPlayAchevementLevelId, completedPlayAchevementIcon, completedPlayAchevementProfessions)
+			new CompletedPlayAchievement(completedPlayAchevementCodeName, completedPlayAchevementLevelId, completedPlayAchevementIcon, completedPlayAchevementCoinAward)
 		);
 		
 		string activePlayProgressCodeName = "auch";
-		int[] activePlayProgressProfessions = new int[] {5, 10, 20};
+		int[] activePlayProgressCoinAwards = new int[] {5, 10, 20};
 		int[] activePlayProgressTarget = new int[] {8, 40, 80};
 		for (int i = 0; i < activePlayProgressTarget.Length; ++i) {
 			
-			int professions = activePlayProgressProfessions[i];
+			int coinAward = activePlayProgressCoinAwards[i];
 			int target = activePlayProgressTarget[i];
 			
 			achievements.Add(
-				new SnakeEncounterAchievement(target, activePlayProgressCodeName, professions)
+				new SnakeEncounterAchievement(target, activePlayProgressCodeName, coinAward)
 			);
 		}
 		
