@@ -1052,7 +1052,7 @@ public class Game : MonoBehaviour
 	}
 	public int GetLevelId() {
 		if (multilaneMode) {
-			return 0;
+			return levelIdMultilane;
 		}
 		else {
 			return currentSceneId+1;

@@ -95,7 +95,7 @@ public class TreasureQuests
     /// </summary>
     public static int GetQuestLevelId()
     {
-        return PlayerPrefs.GetInt(levelIdKey, -1);
+        return PlayerPrefs.GetInt(levelIdKey, Game.levelIdNone);
     }
 
     /// <summary>
