@@ -63,10 +63,8 @@ public class CoinWaterfall {
 			var initialRotation = Random.Range(0f, 1f);
 			coinInitialRotations[i] = initialRotation;
 			// the farther up the coin is, the longer it takes to fall down completely
-			var fallDurLow = coinFallDurationMin;
-			var fallDurHig = coinFallDurationMax;
-			var dtn = Random.Range(fallDurLow, fallDurHig);
-			coinDurations[i] = dtn;
+			var duration = Random.Range(coinFallDurationMin, coinFallDurationMax);
+			coinDurations[i] = duration;
 			// Index fraction in [0,1); the coins are spawned in time order in the same sequence.
 			var n = (((float) i) / coinNumber);
 			// now the falloff effect
