@@ -181,12 +181,12 @@ public class OverlayScreen : MenuScreen
 		
 		// This rectangle runs from 48 to 8 scaled units left of the right screen edge, across the
 		// lower half of the screen, so it is 40 units wide.
-		float rightMargin = Screen.width - 48  * Rez.BorderedScale();
-		float leftMargin = Screen.width - 8 * Rez.BorderedScale();
+		float leftMargin = Screen.width - 48  * Rez.BorderedScale();
+		float rightMargin = Screen.width - 8 * Rez.BorderedScale();
 		
 		float topMargin = Screen.height/2f;
 		float bottomMargin = Screen.height;
-		Rect area = new Rect(rightMargin, topMargin, leftMargin-rightMargin, bottomMargin-topMargin);
+		Rect area = new Rect(leftMargin, topMargin, rightMargin-leftMargin, bottomMargin-topMargin);
 		coins = new CoinWaterfall(coinTexes, area);
 		
 		CreateGUIRects();
@@ -500,8 +500,8 @@ public class OverlayScreen : MenuScreen
 	{
 		bool enabled = !touched && IsBackButtonEnabled();
 		
-		float sign = enabled ? +2 : -4; 
-		float derivative = sign * Time.deltaTime;
+		float rate = enabled ? +2 : -4; 
+		float derivative = rate * Time.deltaTime;
 		
 		backButtonAlpha = Mathf.Clamp01(backButtonAlpha + derivative);
 	}
@@ -514,8 +514,8 @@ public class OverlayScreen : MenuScreen
 	{
 		bool enabled = !touched && IsBackButtonEnabled();
 		
-		float sign = enabled ? +2 : -4; 
-		float derivative = sign * Time.deltaTime;
+		float rate = enabled ? +2 : -4; 
+		float derivative = rate * Time.deltaTime;
 		
 		questButtonAlpha = Mathf.Clamp01(questButtonAlpha + derivative);
 	}
@@ -1039,10 +1039,10 @@ public class OverlayScreen : MenuScreen
 			// continentId is used 1-based here and in DifficultyTint, so it must be 1 to 5 for the
 			// five difficulty entries. levelPresentationNames is indexed with it directly.
 			string diffLine = "" + difficultyTexts[continentId-1];
-			Color alpha = DifficultyTint(continentId, text.BaseColor());
-			alpha.a *= (1f - ratio);
+			Color diffColor = DifficultyTint(continentId, text.BaseColor());
+			diffColor.a *= (1f - ratio);
 			
-			text.DrawTextLineMedium(alpha, pos.x, pos.y + lineSpacePts*scale + yOffs, 0.2625f * scale,
+			text.DrawTextLineMedium(diffColor, pos.x, pos.y + lineSpacePts*scale + yOffs, 0.2625f * scale,
 				diffLine, 0.5f, 0);
 		}
 	}
@@ -1548,7 +1548,7 @@ public class OverlayScreen : MenuScreen
 			return;
 		}
 		
-		float alpha = overlayFadeInTimer - overlayDelay;
+		float t = overlayFadeInTimer - overlayDelay;
 		
 		Texture2D tex = levelLostOverlay;
 		float overlayAlpha = DrawOverlayBox(tex);
@@ -1600,7 +1600,7 @@ public class OverlayScreen : MenuScreen
 		float keepDistance = 0 + (allLost ? 0.5f : 0);
 		float finalDur = allLost ? 1f : 0;
 		float totalDuration = keepDistance + finalDur;
-		if (alpha > keepDistance && allLost) { // Keep distance if lost all
+		if (t > keepDistance && allLost) { // Keep distance if lost all
 			string tipText = "Tip: Keep your distance";
 			
 			Vector2 pos = Rez.Vector2From480x320(coinInLineXPts, 38.5f, false, true, true);
@@ -1610,7 +1610,7 @@ public class OverlayScreen : MenuScreen
 		}
 		
 		float doneAt = totalDuration;
-		if (alpha > doneAt) {
+		if (t > doneAt) {
 			EnsureOverlayDrawCompletedStarted();
 		}
 	}
@@ -2046,9 +2046,9 @@ public class OverlayScreen : MenuScreen
 		
 		// The quest location in [0, 1] goes around an ellipse. The +0.25 puts 0 at the top, and
 		// the sine is negated because GUI y grows downward.
-		float deg = 2 * Mathf.PI * (location+0.25f);
-		float x2 = Mathf.Cos(deg);
-		float y2 = -Mathf.Sin(deg);
+		float angle = 2 * Mathf.PI * (location+0.25f);
+		float x2 = Mathf.Cos(angle);
+		float y2 = -Mathf.Sin(angle);
 		
 		float offX = boxX + boxW/2 + 26 - 16;
 		float offY = boxY + boxH/2 + 16 - 16;
@@ -2392,8 +2392,8 @@ public class OverlayScreen : MenuScreen
 	
 		int levelId = Game.GetInstance().GetLevelId();
 		
-		int quest = TreasureQuests.GetQuestLevelId();
-		if (quest != levelId)
+		int questLevelId = TreasureQuests.GetQuestLevelId();
+		if (questLevelId != levelId)
 			return false;
 		return true;
 	}
