@@ -661,7 +661,7 @@ public class OverlayScreen : MenuScreen
 		
 		float pointsAlpha = 0.5f + 0.5f * snake.GetRiskAlpha();
 		
-		Rect fromCenter = text.DrawTextLineLarge(textAlpha, pos.x * (2 * appearance - 1), pos.y,
+		text.DrawTextLineLarge(textAlpha, pos.x * (2 * appearance - 1), pos.y,
 			0.5f * pointsAlpha * borderedScale, awardText, 0.5f, 0);
 	}
 	
@@ -932,8 +932,7 @@ public class OverlayScreen : MenuScreen
 			
 			float showerAlpha = Mathf.Clamp01(delayedMoney / hideFor);
 			float hideAlpha = Mathf.Clamp01((delayedMoney - hideFor) / hideAt);
-			float flashAlpha = showerAlpha * (1 - hideAlpha);
-			float showAddition = flashAlpha;
+			float showAddition = showerAlpha * (1 - hideAlpha);
 			if (showAddition > 0) {
 				float yHeight = Screen.height - Screen.height/2f;
 				Vector2 pos = Rez.Vector2From480x320(2, 2, false, false, false);
@@ -960,8 +959,7 @@ public class OverlayScreen : MenuScreen
 		// the final total.
 		float t = (moneyAdditionTimer - moneyAdditionPauseDuration) / moneyShowDuration;
 		
-		float tClam = Mathf.Clamp01(t);
-		float showProgress = tClam;
+		float showProgress = Mathf.Clamp01(t);
 		
 		int moneyShow = Mathf.RoundToInt(Mathf.Lerp(money - addMoney, money, showProgress));
 	
@@ -1141,9 +1139,7 @@ public class OverlayScreen : MenuScreen
 			
 			Vector2 pos = Rez.Vector2From480x320(240, 84, true, true, false);
 			
-			string text2 = placeYourFingerText;
-						
-			this.text.DrawTextLineMedium(alpha, pos.x, pos.y, 0.18f*scale, text2, 0.5f, 0.5f);
+			this.text.DrawTextLineMedium(alpha, pos.x, pos.y, 0.18f*scale, placeYourFingerText, 0.5f, 0.5f);
 			
 			if (placeFingerArrowsTexture != null) {
 				Vector2 at = camControl.GetTarget();
@@ -1389,7 +1385,7 @@ public class OverlayScreen : MenuScreen
 				pos.x, pos.y + 8 * borderedScale,
 				0.25f*defFntSize * borderedScale, "pts.", alpha, anim);
 
-		Rect ptsScore = this.text.DrawTextLineLarge(alpha,
+		this.text.DrawTextLineLarge(alpha,
 				pos.x - ptsBase.width - 2 * borderedScale, pos.y,
 				0.5f*defFntSize * borderedScale, text, alpha, anim);
 	}
@@ -1605,7 +1601,7 @@ public class OverlayScreen : MenuScreen
 			
 			Vector2 pos = Rez.Vector2From480x320(coinInLineXPts, 38.5f, false, true, true);
 			
-			this.text.DrawTextLineSmall(overlayAlpha, pos.x, pos.y, 0.75f * 0.315f * borderedScale,
+			this.text.DrawTextLineSmall(overlayAlpha, pos.x, pos.y, 0.75f * defOverlayFontSize * borderedScale,
 				tipText, 1, 0);
 		}
 		
@@ -1737,7 +1733,7 @@ public class OverlayScreen : MenuScreen
 				text.DrawTextLineMedium(alpha, linePos5.x, linePos5.y, defOverlayFontSize*bordScale, line5, 0, 0.5f);
 			} else {			
 				string line4 = "Final score " + game.GetAccumulatedScore() + " pts.";
-				Vector2 linePos4 = Rez.Vector2From480x320(coinInLineXPts, yStart-1f * 1.0f * lineSep, true, true, true);
+				Vector2 linePos4 = Rez.Vector2From480x320(coinInLineXPts, yStart-1.0f * lineSep, true, true, true);
 				text.DrawTextLineMedium(alpha, linePos4.x, linePos4.y, defOverlayFontSize*bordScale, line4, 0, 0.5f);
 			
 				string line3 = improvedByAccumulation ? "New highscore!" : "Highscore: " + game.GetCurrentLevelHighscore() + " pts.";
@@ -1890,8 +1886,8 @@ public class OverlayScreen : MenuScreen
 		}
 		
 		float timer6 = timer5;
-		int amount2 = player.GetCachedSnakeAward();
-		float doneAt = DrawOverlayMoneyAward(t, overlayAlpha, timer6, amount2);
+		int amount = player.GetCachedSnakeAward();
+		float doneAt = DrawOverlayMoneyAward(t, overlayAlpha, timer6, amount);
 		
 		if (t > doneAt)
 			EnsureOverlayDrawCompletedStarted();
