@@ -181,12 +181,12 @@ public class OverlayScreen : MenuScreen
 		
 		// This rectangle runs from 48 to 8 scaled units left of the right screen edge, across the
 		// lower half of the screen, so it is 40 units wide.
-		float rightMargin = Screen.width - 48  * Rez.BorderedScale();
-		float leftMargin = Screen.width - 8 * Rez.BorderedScale();
+		float leftMargin = Screen.width - 48  * Rez.BorderedScale();
+		float rightMargin = Screen.width - 8 * Rez.BorderedScale();
 		
 		float topMargin = Screen.height/2f;
 		float bottomMargin = Screen.height;
-		Rect area = new Rect(rightMargin, topMargin, leftMargin-rightMargin, bottomMargin-topMargin);
+		Rect area = new Rect(leftMargin, topMargin, rightMargin-leftMargin, bottomMargin-topMargin);
 		coins = new CoinWaterfall(coinTexes, area);
 		
 		CreateGUIRects();
@@ -500,8 +500,8 @@ public class OverlayScreen : MenuScreen
 	{
 		bool enabled = !touched && IsBackButtonEnabled();
 		
-		float sign = enabled ? +2 : -4; 
-		float derivative = sign * Time.deltaTime;
+		float rate = enabled ? +2 : -4; 
+		float derivative = rate * Time.deltaTime;
 		
 		backButtonAlpha = Mathf.Clamp01(backButtonAlpha + derivative);
 	}
@@ -514,8 +514,8 @@ public class OverlayScreen : MenuScreen
 	{
 		bool enabled = !touched && IsBackButtonEnabled();
 		
-		float sign = enabled ? +2 : -4; 
-		float derivative = sign * Time.deltaTime;
+		float rate = enabled ? +2 : -4; 
+		float derivative = rate * Time.deltaTime;
 		
 		questButtonAlpha = Mathf.Clamp01(questButtonAlpha + derivative);
 	}
@@ -661,7 +661,7 @@ public class OverlayScreen : MenuScreen
 		
 		float pointsAlpha = 0.5f + 0.5f * snake.GetRiskAlpha();
 		
-		Rect fromCenter = text.DrawTextLineLarge(textAlpha, pos.x * (2 * appearance - 1), pos.y,
+		text.DrawTextLineLarge(textAlpha, pos.x * (2 * appearance - 1), pos.y,
 			0.5f * pointsAlpha * borderedScale, awardText, 0.5f, 0);
 	}
 	
@@ -932,8 +932,7 @@ public class OverlayScreen : MenuScreen
 			
 			float showerAlpha = Mathf.Clamp01(delayedMoney / hideFor);
 			float hideAlpha = Mathf.Clamp01((delayedMoney - hideFor) / hideAt);
-			float flashAlpha = showerAlpha * (1 - hideAlpha);
-			float showAddition = flashAlpha;
+			float showAddition = showerAlpha * (1 - hideAlpha);
 			if (showAddition > 0) {
 				float yHeight = Screen.height - Screen.height/2f;
 				Vector2 pos = Rez.Vector2From480x320(2, 2, false, false, false);
@@ -960,8 +959,7 @@ public class OverlayScreen : MenuScreen
 		// the final total.
 		float t = (moneyAdditionTimer - moneyAdditionPauseDuration) / moneyShowDuration;
 		
-		float tClam = Mathf.Clamp01(t);
-		float showProgress = tClam;
+		float showProgress = Mathf.Clamp01(t);
 		
 		int moneyShow = Mathf.RoundToInt(Mathf.Lerp(money - addMoney, money, showProgress));
 	
@@ -1039,10 +1037,10 @@ public class OverlayScreen : MenuScreen
 			// continentId is used 1-based here and in DifficultyTint, so it must be 1 to 5 for the
 			// five difficulty entries. levelPresentationNames is indexed with it directly.
 			string diffLine = "" + difficultyTexts[continentId-1];
-			Color alpha = DifficultyTint(continentId, text.BaseColor());
-			alpha.a *= (1f - ratio);
+			Color diffColor = DifficultyTint(continentId, text.BaseColor());
+			diffColor.a *= (1f - ratio);
 			
-			text.DrawTextLineMedium(alpha, pos.x, pos.y + lineSpacePts*scale + yOffs, 0.2625f * scale,
+			text.DrawTextLineMedium(diffColor, pos.x, pos.y + lineSpacePts*scale + yOffs, 0.2625f * scale,
 				diffLine, 0.5f, 0);
 		}
 	}
@@ -1141,9 +1139,7 @@ public class OverlayScreen : MenuScreen
 			
 			Vector2 pos = Rez.Vector2From480x320(240, 84, true, true, false);
 			
-			string text2 = placeYourFingerText;
-						
-			this.text.DrawTextLineMedium(alpha, pos.x, pos.y, 0.18f*scale, text2, 0.5f, 0.5f);
+			this.text.DrawTextLineMedium(alpha, pos.x, pos.y, 0.18f*scale, placeYourFingerText, 0.5f, 0.5f);
 			
 			if (placeFingerArrowsTexture != null) {
 				Vector2 at = camControl.GetTarget();
@@ -1389,7 +1385,7 @@ public class OverlayScreen : MenuScreen
 				pos.x, pos.y + 8 * borderedScale,
 				0.25f*defFntSize * borderedScale, "pts.", alpha, anim);
 
-		Rect ptsScore = this.text.DrawTextLineLarge(alpha,
+		this.text.DrawTextLineLarge(alpha,
 				pos.x - ptsBase.width - 2 * borderedScale, pos.y,
 				0.5f*defFntSize * borderedScale, text, alpha, anim);
 	}
@@ -1548,7 +1544,7 @@ public class OverlayScreen : MenuScreen
 			return;
 		}
 		
-		float alpha = overlayFadeInTimer - overlayDelay;
+		float t = overlayFadeInTimer - overlayDelay;
 		
 		Texture2D tex = levelLostOverlay;
 		float overlayAlpha = DrawOverlayBox(tex);
@@ -1600,17 +1596,17 @@ public class OverlayScreen : MenuScreen
 		float keepDistance = 0 + (allLost ? 0.5f : 0);
 		float finalDur = allLost ? 1f : 0;
 		float totalDuration = keepDistance + finalDur;
-		if (alpha > keepDistance && allLost) { // Keep distance if lost all
+		if (t > keepDistance && allLost) { // Keep distance if lost all
 			string tipText = "Tip: Keep your distance";
 			
 			Vector2 pos = Rez.Vector2From480x320(coinInLineXPts, 38.5f, false, true, true);
 			
-			this.text.DrawTextLineSmall(overlayAlpha, pos.x, pos.y, 0.75f * 0.315f * borderedScale,
+			this.text.DrawTextLineSmall(overlayAlpha, pos.x, pos.y, 0.75f * defOverlayFontSize * borderedScale,
 				tipText, 1, 0);
 		}
 		
 		float doneAt = totalDuration;
-		if (alpha > doneAt) {
+		if (t > doneAt) {
 			EnsureOverlayDrawCompletedStarted();
 		}
 	}
@@ -1737,7 +1733,7 @@ public class OverlayScreen : MenuScreen
 				text.DrawTextLineMedium(alpha, linePos5.x, linePos5.y, defOverlayFontSize*bordScale, line5, 0, 0.5f);
 			} else {			
 				string line4 = "Final score " + game.GetAccumulatedScore() + " pts.";
-				Vector2 linePos4 = Rez.Vector2From480x320(coinInLineXPts, yStart-1f * 1.0f * lineSep, true, true, true);
+				Vector2 linePos4 = Rez.Vector2From480x320(coinInLineXPts, yStart-1.0f * lineSep, true, true, true);
 				text.DrawTextLineMedium(alpha, linePos4.x, linePos4.y, defOverlayFontSize*bordScale, line4, 0, 0.5f);
 			
 				string line3 = improvedByAccumulation ? "New highscore!" : "Highscore: " + game.GetCurrentLevelHighscore() + " pts.";
@@ -1890,8 +1886,8 @@ public class OverlayScreen : MenuScreen
 		}
 		
 		float timer6 = timer5;
-		int amount2 = player.GetCachedSnakeAward();
-		float doneAt = DrawOverlayMoneyAward(t, overlayAlpha, timer6, amount2);
+		int amount = player.GetCachedSnakeAward();
+		float doneAt = DrawOverlayMoneyAward(t, overlayAlpha, timer6, amount);
 		
 		if (t > doneAt)
 			EnsureOverlayDrawCompletedStarted();
@@ -2046,9 +2042,9 @@ public class OverlayScreen : MenuScreen
 		
 		// The quest location in [0, 1] goes around an ellipse. The +0.25 puts 0 at the top, and
 		// the sine is negated because GUI y grows downward.
-		float deg = 2 * Mathf.PI * (location+0.25f);
-		float x2 = Mathf.Cos(deg);
-		float y2 = -Mathf.Sin(deg);
+		float angle = 2 * Mathf.PI * (location+0.25f);
+		float x2 = Mathf.Cos(angle);
+		float y2 = -Mathf.Sin(angle);
 		
 		float offX = boxX + boxW/2 + 26 - 16;
 		float offY = boxY + boxH/2 + 16 - 16;
@@ -2392,8 +2388,8 @@ public class OverlayScreen : MenuScreen
 	
 		int levelId = Game.GetInstance().GetLevelId();
 		
-		int quest = TreasureQuests.GetQuestLevelId();
-		if (quest != levelId)
+		int questLevelId = TreasureQuests.GetQuestLevelId();
+		if (questLevelId != levelId)
 			return false;
 		return true;
 	}
