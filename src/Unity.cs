@@ -243,7 +243,7 @@ public class Unity
 		}
 	    // Returns a placeholder view type instead of null, so callers can always construct
 	    // something.
-	    return typeof(CustumClassNotFound);
+	    return typeof(CustomClassNotFound);
 	}
    
     public static Assembly getExecutingAssembly()
@@ -256,15 +256,15 @@ public class Unity
 /// <summary>
 /// An empty view used when no type matches the requested name.
 /// </summary>
-internal class CustumClassNotFound : ui.View
+internal class CustomClassNotFound : ui.View
 {
-	public CustumClassNotFound():base(null)
+	public CustomClassNotFound():base(null)
 	{
 	}
 }
-internal class CustumClassHadNoAlloc : ui.View
+internal class CustomClassHadNoAlloc : ui.View
 {
-	public CustumClassHadNoAlloc():base(null)
+	public CustomClassHadNoAlloc():base(null)
 	{
 	}
 }

@@ -1303,7 +1303,7 @@ namespace UIData
 			return (string) null;
 		}
 
-		public static string getCustumClassNameForObjectWithRef (string id) {
+		public static string getCustomClassNameForObjectWithRef (string id) {
 
 			foreach (UIObjectRecord record in _objRecords)	{
 				// Both sides are trimmed before comparing, unlike getObjectName.

@@ -355,7 +355,7 @@ namespace ui
 			#endregion
 					
 			// check for custom classes when creating the object instance:
-			string customType = XIBParser.getCustumClassNameForObjectWithRef(viewData.id);
+			string customType = XIBParser.getCustomClassNameForObjectWithRef(viewData.id);
 			// A custom class name takes priority over the built-in type mapping.
 			if(customType != null)
 			{							
@@ -374,7 +374,7 @@ namespace ui
 				if(mi == null)
 				{
 					Debug.LogError ("FIX ME! Custum class ( " + customType.Trim() + " - hasn't got a static method called alloc that returns an instance of its own type. )");
-					v = new CustumClassHadNoAlloc();					
+					v = new CustomClassHadNoAlloc();					
 				} 
 				else 
 				{				
