@@ -61,8 +61,8 @@ public class Unity
     {
 		try 
 		{
-			UIData.UIBackgroundColor a = properties!= null && properties.ContainsKey("backgroundColor") ? ((UIData.UIBackgroundColor)properties["backgroundColor"]) : null;
-			if (a!=null)
+			UIData.UIBackgroundColor backgroundColor = properties!= null && properties.ContainsKey("backgroundColor") ? ((UIData.UIBackgroundColor)properties["backgroundColor"]) : null;
+			if (backgroundColor!=null)
 			{
 			}
 			return unity.createView(type, id, name, tag, superView, properties);
@@ -228,14 +228,14 @@ public class Unity
 	/// Matches on the simple type name only, so the first assembly added wins if two types share a
 	/// name.
 	/// </summary>
-	public static Type getAppCodeType(string strt)
+	public static Type getAppCodeType(string typeName)
 	{
 		foreach (var ass in assemblies) 
 		{
 			var types = ass.GetTypes();
 			foreach (var typ in types) 
 			{
-				if (typ.Name==strt)
+				if (typ.Name==typeName)
 				{
 					return typ;
 	        	}

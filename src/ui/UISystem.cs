@@ -225,17 +225,17 @@ namespace ui
 			if(name=="delegate"){ name = "_delegate"; }
 			
 			/* get the properties */
-			PropertyInfo p = sourceObject.GetType().GetProperty( name  ,   BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance );			
-			FieldInfo p2 = sourceObject.GetType().GetField( name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance );
+			PropertyInfo property = sourceObject.GetType().GetProperty( name  ,   BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance );			
+			FieldInfo field = sourceObject.GetType().GetField( name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance );
 			
 
 			/* get the methods */
 			MethodInfo setmethod =  sourceObject.GetType().GetMethod("set_" + propName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance );
 			
-			if(p != null) {
+			if(property != null) {
 				try
 				{
-					p.SetValue(sourceObject, destinationObject, null);
+					property.SetValue(sourceObject, destinationObject, null);
 				}
 				catch(Exception e)
 				{
@@ -243,11 +243,11 @@ namespace ui
 				}
 			} 
 			// If not a property - then check if its a field.
-			else if(p2 != null)
+			else if(field != null)
 			{
 				/* found a field - set it */
 				try{
-					p2.SetValue (sourceObject, destinationObject);
+					field.SetValue (sourceObject, destinationObject);
 				}
 				catch(Exception e)
 				{
@@ -281,12 +281,6 @@ namespace ui
 				return null;
 			}	
 				
-			string viewId = viewData.id;		
-			UseWarning.use(viewId);
-
-			string viewObj = viewData.obj;
-			UseWarning.use(viewObj);
-
 			int subviewCount = (viewData.subviews==null)?0:(viewData.subviews.Length);
 			
 
@@ -302,9 +296,6 @@ namespace ui
 				for(int i=0;i<subviewCount;i++)
 				{
 					UIView subview = viewData.subviews[i];
-					
-					string subview_id = subview.id; UseWarning.use(subview_id);
-					string subview_obj = subview.GetType().Name; UseWarning.use(subview_obj);
 					
 					// The child views are attached by createViewImpl itself, so the value returned
 					// here is not needed.
@@ -323,9 +314,6 @@ namespace ui
 		/* Creates the view itself. xibHint is the filename we are loading from right now and is used for debugging purposes. */
 		private static View createViewImpl(UIView superView, UIView viewData, String xibHint = "", int _siblingIndex = 0)
 		{
-			// use our wrapper type for views
-			String t = UnityFacade.ViewTypes.View; UseWarning.use(t);			
-			
 			// set obj with the original string so that we can see the ios type in debugger during runtime.
 			String obj = viewData.obj;
 			
@@ -361,16 +349,16 @@ namespace ui
 			{							
 				// The custom type should in this case be a script that inherits from one of the 
 				// "our" UITypes - which therefor will have a static alloc method we can call.
-				Type crteobj = Unity.getAppCodeType(customType.Trim());
+				Type customClassType = Unity.getAppCodeType(customType.Trim());
 				
-				if(crteobj == null)
+				if(customClassType == null)
 				{				
 					Debug.LogError ("Error: could find expected type of object to be instianciated: " + customType.Trim() + " when loading xib ("+xibHint+")");
 					// This throw skips the rest of createViewImpl. The caller's catch only covers
 					// children, so it reaches loadXIB.
 					throw new Exception("Error: Couldnt locate custum class");
 				}
-				MethodInfo mi = crteobj.GetMethod ("alloc", BindingFlags.Static|BindingFlags.Public);
+				MethodInfo mi = customClassType.GetMethod ("alloc", BindingFlags.Static|BindingFlags.Public);
 				if(mi == null)
 				{
 					Debug.LogError ("FIX ME! Custum class ( " + customType.Trim() + " - hasn't got a static method called alloc that returns an instance of its own type. )");
@@ -395,67 +383,67 @@ namespace ui
 				}			
 					
 			} else if(viewData.obj == "IBUITableView"){
-				v = (View)TableView.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
+				v = TableView.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
 			} 
 			else if(viewData.obj == "IBUITableViewCell")
 			{
-				v = (View)TableViewCell.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
+				v = TableViewCell.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
 			} 
 			else if (viewData.obj == "IBUIImageView") 
 			{
-				v = (View)ImageView.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
+				v = ImageView.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
 			}
 			else if (viewData.obj == "IBUIView") 
 			{
-				v = (View)View.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
+				v = View.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
 			}
 			else if (viewData.obj == "IBUITextField") 
 			{
 				// Note: it seems UI Textfields are built with UIImage and UITextLabel's in some way ?
-				v = (View)TextField.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]));				
+				v = TextField.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]));				
 				
 			} 
             else if (viewData.obj == "IBUILabel")
             {
-                v = (View)Label.alloc(properties).initWithFrame(ui.Frame.make(viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]));
+                v = Label.alloc(properties).initWithFrame(ui.Frame.make(viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]));
             }
 			else if (viewData.obj == "IBUIWindow")
 			{
-				v = (View)Window.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]));				
+				v = Window.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]));				
 				
 			} 
 			else if (viewData.obj == "IBUIButton")
 			{
-				v = (View)Button.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]));				
+				v = Button.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]));				
 			} 
 			else if (viewData.obj == "IBUIActivityIndicatorView")
 			{
-				v = (View)ActivityIndicatorView.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
+				v = ActivityIndicatorView.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
 			}
 			// default unknown type 
 			else	
 			{
 				Debug.LogError ("Error: Unknown viewtype in xib: " + viewData.obj);
 				// Unknown types still become a plain view so the tree stays whole.
-				v = (View)View.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
+				v = View.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
 			}			
 			
-			View vv = null;
+			View parentView = null;
             // A label or cell whose initWithFrame returned null (Label and TableViewCell can) has
             // logged why; like an unknown type it becomes a plain view, so the tree stays whole.
             if (v == null) {
-                v = (View)View.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
+                v = View.alloc ( properties ).initWithFrame( ui.Frame.make (viewData.frame.origin[0], viewData.frame.origin[1], viewData.frame.size[0], viewData.frame.size[1]) );
             }
             v.refId = viewData.id;
 			if(superView != null)
 			{
 				// The parent must already be in tmpViewList. The creation order in
 				// iterateViewAndSubviews guarantees this.
-				vv = (View)getViewAmongstTheOnesJustCreated( superView.id );
-                vv.addSubview(v, false);
+				parentView = (View)getViewAmongstTheOnesJustCreated( superView.id );
+                parentView.addSubview(v, false);
 			} 
 			
-			tmpViewList.Add( v as UnityFacade.View );
+			tmpViewList.Add( v );
 			return v;
 		}			
 	}
