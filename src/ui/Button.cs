@@ -18,17 +18,17 @@ namespace ui {
 		/// "new" hides View.alloc so that this call returns a Button.
 		/// </summary>
 		public static new Button alloc(Dictionary<string,UIData.UIProperty> properties=null) {
-            Button ne = new Button();
-            ne.properties = properties;
+            Button button = new Button();
+            button.properties = properties;
             Debug.LogWarning("creating button");
-            return ne;
+            return button;
         }
             
         /// <summary>
         /// The state argument is not used, so the image applies whatever the state.
         /// </summary>
-        public void setBackgroundImageForState(string par1, State state) {
-            this._internalView._setBackgroundImage(par1);
+        public void setBackgroundImageForState(string fileName, State state) {
+            this._internalView._setBackgroundImage(fileName);
         }
 
 		public override ui.View initWithFrame(ui.Frame _frame) {

@@ -14,10 +14,10 @@ namespace ui
 		{
 		}	
 		
-		public static Selector selector(SelectorDelegate<System.Object> me)
+		public static Selector selector(SelectorDelegate<System.Object> callback)
 		{
 			Selector s = new Selector();
-			s._selector += me;
+			s._selector += callback;
 			return s;
 		}
 		

@@ -26,35 +26,35 @@ namespace ui
 		/// </summary>
 		public override View initWithFrame(Frame _frame)
 		{		
-			TextField s = (TextField)base.initWithFrame(_frame);
+			TextField view = (TextField)base.initWithFrame(_frame);
 			
-			if(s != null)
+			if(view != null)
 			{
-				UIData.UIImage uii = s.getProperty("normalBackgroundImage") as UIData.UIImage;
-				if(uii != null)
+				UIData.UIImage backgroundImage = view.getProperty("normalBackgroundImage") as UIData.UIImage;
+				if(backgroundImage != null)
 				{
 					// The same image is applied twice, once here and once through
 					// setBackgroundImage. Both calls end at the same engine view.
-					_internalView._setBackgroundImage(uii.value);
+					_internalView._setBackgroundImage(backgroundImage.value);
 				}
 				
-				if(uii != null)
+				if(backgroundImage != null)
 				{
-					s.setBackgroundImage(uii.value);
+					view.setBackgroundImage(backgroundImage.value);
 				}
 				else
 				{
 					Debug.LogError("Error no background image was set for textfield");
 				}				
 				
-				if(s == null)Debug.Log("ERROR SELF IS NULL");
+				if(view == null)Debug.Log("ERROR SELF IS NULL");
 				
 				_internalView._setText( getTitle() );
 				_internalView.setColor(1,1,1,0);
 				_internalView._setTextAlignment("center");
 				
 			}
-			return s;
+			return view;
 		}
 		
 		public string getTitle()

@@ -40,9 +40,6 @@ namespace ui
 		
 		public bool _update(float dt)
 		{
-			bool result = false;				
-			UseWarning.use(result);
-			
 			if(_count<0 && !repeat) {
 				return true;
 			}

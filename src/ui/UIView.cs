@@ -102,7 +102,7 @@ public class View : Shape,UnityFacade.View
 	/// background colour are read from them there.
 	/// </summary>
 	static public View alloc(  Dictionary<string,UIData.UIProperty> properties=null ) {
-		return (View) new View (null) {
+		return new View (null) {
 			properties = properties,
 		};
 	}
@@ -183,25 +183,25 @@ public class View : Shape,UnityFacade.View
             nameHint = "?";
         }
 
-        string space = System.String.Empty;
+        string name = System.String.Empty;
         // A "name" property that is not a UIStringProperty makes the cast throw. The name then
         // falls back to the hint.
         if (properties != null && properties.ContainsKey("name"))
         {
             try
             {
-                space = ((UIStringProperty)properties["name"]).value;
+                name = ((UIStringProperty)properties["name"]).value;
             }
             catch (Exception e)
             {
-                space = System.String.Empty;
+                name = System.String.Empty;
                 UnityEngine.Debug.Log(e);
             }
         }
 
-        if (space == System.String.Empty)
+        if (name == System.String.Empty)
         {
-            space = nameHint;
+            name = nameHint;
         }
 
         // A missing siblingIndex gives "0". A present but non-string siblingIndex ends up as the
@@ -249,10 +249,10 @@ public class View : Shape,UnityFacade.View
             }
         }
 
-        // The name is built as "#index space ref=id". For example, name "Header", siblingIndex "2"
+        // The name is built as "#index name ref=id". For example, name "Header", siblingIndex "2"
         // and id "btn" give "#2 Header ref=btn". With no properties at all and no refId, the hint
         // "View" gives "#0 View ref=?".
-        return "#"+index+" "+space+" ref="+id;
+        return "#"+index+" "+name+" ref="+id;
     }
 
 
@@ -554,9 +554,6 @@ public class Window : View {
         try
         {
 
-            string name = "Window";
-            UseWarning.use(name);
-
             _internalView = global::Unity.createView(ViewTypes.View, global::Unity.getValidViewId("w"), getValidViewName("Window"), 0,null, null);
 
             _internalView.setSize(_frame.size.width , _frame.size.height);
@@ -613,11 +610,11 @@ public class Window : View {
             // Assigning the current controller again is a no-op, so its view is not added twice.
             if (_rootViewController != value)
             {
-                bool contrsoller_changed = false;
+                bool controller_changed = false;
                 if (_rootViewController != null)
-                    contrsoller_changed = true;
+                    controller_changed = true;
 
-                if (contrsoller_changed == true)
+                if (controller_changed == true)
                 {
                     try
                     {
