@@ -106,7 +106,7 @@ namespace UIData
 			foreach (XmlNode node in xmlList){
 				switch(node.Name) {
 				case "object":
-					if ((((XmlNode) node).Attributes.GetNamedItem("class")).Value.ToString() == "IBObjectContainer" && (((XmlNode) node).Attributes.GetNamedItem("key")).Value.ToString() == "IBDocument.Objects"){
+					if (node.Attributes.GetNamedItem("class").Value == "IBObjectContainer" && node.Attributes.GetNamedItem("key").Value == "IBDocument.Objects"){
 						parseObjectContainer(node);
 					
 					}else {
@@ -237,7 +237,7 @@ namespace UIData
 						object[] _views = parseViewControllers(node);
 						if (_views != null && _views.Length > 0) {
 							foreach (object rhs in _views) {
-								views.Add((object) rhs);
+								views.Add(rhs);
 							}
 						}
 					}
@@ -314,32 +314,32 @@ namespace UIData
 					switch (node.Attributes["class"].Value) {
 					case "IBUINavigationItem":
 						trace("UINavigationItem");
-						navItem = (object) new UINavigationItem() { title = getUITitle(node)};
+						navItem = new UINavigationItem() { title = getUITitle(node)};
 						break;
 					case "IBUITabBarItem":
 						trace("UITabBarItem");
-						tabItem = (object) new UITabBarItem() { title = getUITitle(node)};
+						tabItem = new UITabBarItem() { title = getUITitle(node)};
 						break;
 					case "IBUIView":
-						view = (object) parseUIView(node);
+						view = parseUIView(node);
 						break;
 					case "IBUIScrollView":
-						view = (object) parseUIScrollView(node);
+						view = parseUIScrollView(node);
 						break;
 					case "IBUITextView":
-						view = (object) parseUITextView(node);
+						view = parseUITextView(node);
 						break;
 					case "IBUIImageView":
-						view = (object) parseUIImageView(node);
+						view = parseUIImageView(node);
 						break;
 					case "IBUITableView":
-						view = (object) parseUITableView(node);
+						view = parseUITableView(node);
 						break;
 					case "IBUIWebView":
-						view = (object) parseUIWebView(node);
+						view = parseUIWebView(node);
 						break;
 					case "IBMKMapView":
-						view = (object) parseMKMapView(node);
+						view = parseMKMapView(node);
 						break;
 					default:
 						break;
@@ -448,13 +448,13 @@ namespace UIData
 					if (node.Attributes["key"].Value == "IBUIMasterViewController") {
 						// The master is always parsed as a navigation controller, whatever its
 						// class.
-						views.Add((object) parseUINavigationController(node));
+						views.Add(parseUINavigationController(node));
 					}
 					if (node.Attributes["key"].Value == "IBUIDetailViewController") {
 						if (node.Attributes["class"].Value == "IBUIViewController") {
-							views.Add((object) parseUIViewController(node));
+							views.Add(parseUIViewController(node));
 						} else if (node.Attributes["class"].Value == "IBUINavigationController") {
-							views.Add((object) parseUINavigationController(node));
+							views.Add(parseUINavigationController(node));
 						}
 					}
 					break;
@@ -577,11 +577,11 @@ namespace UIData
 						if (node.Attributes["key"].Value == "NSSubviews") {
 							// A nested NSSubviews array becomes a UISubviews group rather than
 							// being flattened into this level.
-							views.Add((UIView) new UISubviews() { obj = "NSSubviews", subviews = getSubviews(node)});
+							views.Add(new UISubviews() { obj = "NSSubviews", subviews = getSubviews(node)});
 						}
 						break;
 					case "IBUIImageView":
-						views.Add((UIView) parseUIImageView(node));
+						views.Add(parseUIImageView(node));
 						break;
 					case "IBUIActivityIndicatorView":
 					case "IBUIButton":
@@ -602,22 +602,22 @@ namespace UIData
 						UIToolbar barItem = new UIToolbar() { obj = node.Attributes["class"].Value, name = getObjectName(node.Attributes["id"].Value), id = node.Attributes["id"].Value, properties = getProperties(node)};
 						UIView prop1 = barItem;
 						enumProperties(node, ref prop1);
-						views.Add((UIView) barItem);
+						views.Add(barItem);
 						break;
 					case "IBUIView":
 						views.Add(parseUIView(node));
 						break;
 					case "IBUIScrollView":
-						views.Add((UIView) parseUIScrollView(node));
+						views.Add(parseUIScrollView(node));
 						break;
 					case "IBUITableView":
-						views.Add((UIView) parseUITableView(node));
+						views.Add(parseUITableView(node));
 						break;
 					case "IBUIWebView":
-						views.Add((UIView) parseUIWebView(node));
+						views.Add(parseUIWebView(node));
 						break;
 					case "IBMKMapView":
-						views.Add((UIView) parseMKMapView(node));
+						views.Add(parseMKMapView(node));
 						break;
 					default:
 						trace("# skipped:11" + node.Attributes["class"].Value);
@@ -688,9 +688,9 @@ namespace UIData
 						// size [320,460].
 						text = text.Replace("{","[");
 						text = text.Replace("}","]");
-						float[][] size = JsonConvert.DeserializeObject<float[][]>(text);
-						prop.origin = size[0];
-						prop.size = size[1];
+						float[][] originAndSize = JsonConvert.DeserializeObject<float[][]>(text);
+						prop.origin = originAndSize[0];
+						prop.size = originAndSize[1];
 						properties.Add("frame", prop);
 					}else if (node.Attributes["key"].Value == "NSFrameSize") {
 						trace("parse NSFrameSize" + node.InnerText);
@@ -826,7 +826,7 @@ namespace UIData
 						}
 						// Each title is written as 'title', with a trailing ", " that is cut off.
 						// With no string children, _text is empty and Substring(0,-2) throws.
-						UIProperty prop = (UIProperty) new SegmentTitles() { value = "["+_text.Substring(0,_text.Length-2)+"]" };
+						UIProperty prop = new SegmentTitles() { value = "["+_text.Substring(0,_text.Length-2)+"]" };
 						properties.Add("labels", prop);
 					}else if (node.Attributes["key"].Value == "IBUIItems") {
 						string _text = string.Empty;
@@ -919,16 +919,16 @@ namespace UIData
 				string propKey = child.Attributes["key"].Value;
 				switch (propKey) {
 				case "IBUIBackgroundColor":
-					UIProperty prop = new UIBackgroundColor() { value = value};
-					properties.Add("backgroundColor", prop);
+					UIProperty backgroundColor = new UIBackgroundColor() { value = value};
+					properties.Add("backgroundColor", backgroundColor);
 					break;
 				case "IBUINormalTitleColor":
-					UIProperty prop1 = new UITextColor() { value = value};
-					properties.Add("normalTitleColor", prop1);
+					UIProperty normalTitleColor = new UITextColor() { value = value};
+					properties.Add("normalTitleColor", normalTitleColor);
 					break;
 				case "IBUITextColor":
-					UIProperty prop2 = new UITextColor() { value = value};
-					properties.Add("textColor", prop2);
+					UIProperty textColor = new UITextColor() { value = value};
+					properties.Add("textColor", textColor);
 					break;
 				default:
 					trace("# skipped:15" + propKey);
@@ -1024,7 +1024,7 @@ namespace UIData
 				switch(node.Name) {
 				case "array":
 				case "object":
-					if ((((XmlNode) node).Attributes.GetNamedItem("key")).Value == "orderedObjects"){
+					if (node.Attributes.GetNamedItem("key").Value == "orderedObjects"){
 						parseOrderedObject(node);
 					}
 					break;
@@ -1100,8 +1100,8 @@ namespace UIData
 
 			if (type == 0) {
 				// V7.1
-				XmlNode sortedKeysNode = ((XmlNode) xml).SelectSingleNode("object[@key='dict.sortedKeys']");
-				XmlNode valuesNode = ((XmlNode) xml).SelectSingleNode("object[@key='dict.values']");
+				XmlNode sortedKeysNode = xml.SelectSingleNode("object[@key='dict.sortedKeys']");
+				XmlNode valuesNode = xml.SelectSingleNode("object[@key='dict.values']");
 				
 				XmlNodeList sortedKeys = sortedKeysNode.SelectNodes("string");
 				XmlNodeList values = valuesNode.SelectNodes("string");
@@ -1300,7 +1300,7 @@ namespace UIData
 				}
 			}
 
-			return (string) null;
+			return null;
 		}
 
 		public static string getCustomClassNameForObjectWithRef (string id) {
@@ -1319,8 +1319,7 @@ namespace UIData
 						}
 						
 						if (_dict.ContainsKey(key)) {
-							string className = flattenedProperties[key];
-							return className;
+							return flattenedProperties[key];
 						}
 					}catch (Exception e) {
 						UnityEngine.Debug.Log(e);
@@ -1347,8 +1346,7 @@ namespace UIData
 						}
 						
 						if (_dict.ContainsKey(key)) {
-							string className = flattenedProperties[key];
-							return className;
+							return flattenedProperties[key];
 						}
 						else
 						{
@@ -1414,16 +1412,16 @@ namespace UIData
 		/// </summary>
 		private static bool checkVersion (XmlNode node) {
 			
-			if (node.Name.ToString() == "archive") {
+			if (node.Name == "archive") {
 				string version = node.Attributes["version"].Value;
 				cur_ver = version;
 				for (uint i = 0; i < _TYPE.Length; i++) {
-					if ((((XmlNode) node).Attributes.GetNamedItem("type")).Value == _TYPE[i] && ((XmlNode) node).Attributes.GetNamedItem("version").Value == _VERSION[i]) {
+					if (node.Attributes.GetNamedItem("type").Value == _TYPE[i] && node.Attributes.GetNamedItem("version").Value == _VERSION[i]) {
 						return true;
 					}
 
 				}
-				throw new Exception("This version of .xib file is not supported: " + (((XmlNode) node).Attributes.GetNamedItem("version")).Value + " type = "+ (((XmlNode) node).Attributes.GetNamedItem("type")).Value );
+				throw new Exception("This version of .xib file is not supported: " + node.Attributes.GetNamedItem("version").Value + " type = "+ node.Attributes.GetNamedItem("type").Value );
 				
 			}
 			throw new Exception("Error parsing version.");
