@@ -5,22 +5,22 @@ using UnityFacade;
 
 public class ImageImpl : UnityFacade.Image {
     public Texture2D _tex;
-    private string fn;
-    private Size sz = new Size();
+    private string _fileName;
+    private Size _size = new Size();
 
     public ImageImpl() {
-        fn = string.Empty;
-        sz = new Size();
+        _fileName = string.Empty;
+        _size = new Size();
     }
 
     public ImageImpl _load(string textureName) {
         Debug.Log("Loading texture: " + textureName);
 
         // Set before loading, so fileName reports the requested name even when the load fails.
-        fn = textureName;
+        _fileName = textureName;
         _tex = (Texture2D)Resources.Load(textureName, typeof(Texture2D));
         // Rebuilt on each load so a previous image's size never remains.
-        sz = new Size();
+        _size = new Size();
 
         // A missing resource falls back to a 2x2 texture, so _tex is never left null.
         if (_tex == null) {
@@ -36,19 +36,19 @@ public class ImageImpl : UnityFacade.Image {
         }
 
         if (_tex != null) {
-            sz.width = _tex.width;
-            sz.height = _tex.height;
+            _size.width = _tex.width;
+            _size.height = _tex.height;
         }
 
         return this;
     }
     
     public string fileName() {
-        return fn;
+        return _fileName;
     }
 
     public Size getSize() {
-        return sz;
+        return _size;
     }
 
 	public UnityFacade.Image getImpl()

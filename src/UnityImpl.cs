@@ -149,15 +149,15 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
 
         if (type == ViewTypes.TextField)
         {
-			newViewImpl = (ViewImpl)Instantiate(viewTextfieldPrefab);
+			newViewImpl = Instantiate(viewTextfieldPrefab);
         }
         else if (type == ViewTypes.TableView)
         {
-			newViewImpl = (ViewImpl)Instantiate(viewTableViewPrefab);
+			newViewImpl = Instantiate(viewTableViewPrefab);
         }
         else
         {
-			newViewImpl = (ViewImpl)Instantiate(viewDefaultPrefab);
+			newViewImpl = Instantiate(viewDefaultPrefab);
 			useDefaultImpl = (!(type == ViewTypes.TextField) && !(type == ViewTypes.TableView));
         }
         
@@ -364,8 +364,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
     #region Duplicate Code
     public string getDataPath()
     {
-        string path = Path.GetDirectoryName(UnityEngine.Application.dataPath + "/Resources");
-        return path;
+        return Path.GetDirectoryName(UnityEngine.Application.dataPath + "/Resources");
     }
     private string StripToResourcesPath(string path) {
         return StripFiletypeExtension(StripResourcesDirectory(path));
@@ -405,13 +404,13 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
         }
         // special case
         var xibExtension = ".xib";
-        var pseudoitemCommonCompilerTypo = ".txt";
-        var combinedXibCompilerMatch = xibExtension + pseudoitemCommonCompilerTypo;
+        var textAssetExtension = ".txt";
+        var xibTextAssetExtension = xibExtension + textAssetExtension;
         if (extensionHint == xibExtension) {
-            extensionHint = combinedXibCompilerMatch;
+            extensionHint = xibTextAssetExtension;
         }
         if (resourceName.EndsWith(xibExtension)) {
-            resourceName += pseudoitemCommonCompilerTypo;
+            resourceName += textAssetExtension;
         }
 
         var fileLines = resourceFilePaths.text;
@@ -435,7 +434,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
 
     private string LookupFileWithExtension(string[] lines, string name, string extension) {
         string filenameToUse = name + extension;
-        int lineLine = 0;
+        int lineIndex = 0;
         foreach (var file in lines) {
             if (file.Length == 0) {
                 continue;
@@ -451,24 +450,24 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
                 if (textFileName == filenameToUse) {
                     string path = Path.GetDirectoryName(filename);
                     var filenameWithoutExtension = Path.GetFileNameWithoutExtension(filename);
-                    var cschComp = Path.Combine(path, filenameWithoutExtension);
-                    cschComp = cschComp.TrimStart(new char[]{'.', Path.DirectorySeparatorChar});
-                    var maybeResource = Resources.Load(cschComp);
+                    var loadablePath = Path.Combine(path, filenameWithoutExtension);
+                    loadablePath = loadablePath.TrimStart(new char[]{'.', Path.DirectorySeparatorChar});
+                    var maybeResource = Resources.Load(loadablePath);
                     if (maybeResource == null) {
-                        Debug.LogError("Invalid file index entry found ( path=" + cschComp + " )");
+                        Debug.LogError("Invalid file index entry found ( path=" + loadablePath + " )");
                     }
-                    return cschComp;
+                    return loadablePath;
                 }
             } catch (Exception ex) {
-               Debug.LogError(String.Format("LookupFileWithoutExtension failed for line {0} with index {1} with error {2}", file, lineLine, ex.ToString()));
+               Debug.LogError(String.Format("LookupFileWithoutExtension failed for line {0} with index {1} with error {2}", file, lineIndex, ex.ToString()));
             }
-            lineLine++;
+            lineIndex++;
         }
         return null;
     }
 
     private string LookupFileWithoutExtension(string[] lines, string name) {
-        int lineLine = 0;
+        int lineIndex = 0;
         foreach (var file in lines) {
             if (file.Length == 0) {
                 continue;
@@ -479,18 +478,18 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
                 var filenameWithoutExtension = Path.GetFileNameWithoutExtension(filename);
                 if (filenameWithoutExtension == name || filenameWithExtension == name) {
                     string path = Path.GetDirectoryName(filename);
-                    var cschComp = Path.Combine(path, filenameWithoutExtension);
-                    cschComp = cschComp.TrimStart(new char[]{'.', Path.DirectorySeparatorChar});
-                    var maybeResource = Resources.Load(cschComp);
+                    var loadablePath = Path.Combine(path, filenameWithoutExtension);
+                    loadablePath = loadablePath.TrimStart(new char[]{'.', Path.DirectorySeparatorChar});
+                    var maybeResource = Resources.Load(loadablePath);
                     if (maybeResource == null) {
-                        Debug.LogError("Invalid file index entry found ( path=" + cschComp + " )");
+                        Debug.LogError("Invalid file index entry found ( path=" + loadablePath + " )");
                     }
-                    return cschComp;
+                    return loadablePath;
                 }
             } catch (Exception ex) {
-               Debug.LogError(String.Format("LookupFileWithoutExtension failed for line {0} with index {1} with error {2}", file, lineLine, ex.ToString()));
+               Debug.LogError(String.Format("LookupFileWithoutExtension failed for line {0} with index {1} with error {2}", file, lineIndex, ex.ToString()));
             }
-            lineLine++;
+            lineIndex++;
         }
         return null;
     }
@@ -581,8 +580,7 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
 
     public byte[] UrlEncodeToBytes(string str)
     {
-        byte[] bytes = UTF8Encoding.UTF8.GetBytes(WWW.EscapeURL(str));
-        return bytes;
+        return UTF8Encoding.UTF8.GetBytes(WWW.EscapeURL(str));
     }
 
     public string urlDecode(string str)

@@ -65,7 +65,7 @@ public class ViewImpl : MonoBehaviour, UnityFacade.Shape, UnityFacade.View {
 	public void playFlipAnimation() {
 		GameObject pivot = new GameObject("pivot");
 		if (pivot != null) {
-			pivot.transform.parent = this.gameObject.transform.transform;
+			pivot.transform.parent = this.gameObject.transform;
 			pivot.name = "PIVOT";
 		}
 	}
