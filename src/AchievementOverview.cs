@@ -64,9 +64,7 @@ public class AchievementOverview : ViewController, TableViewDelegate, TableViewD
         tableView.getReuseableTableViewCell(string.Empty);
 
         UnityFacade.View[] views = UISystem.loadXIB("AchievementOverviewCell.xib", null);
-        UnityFacade.View view = views[0];
-
-        AchievementOverviewCell cell = view as AchievementOverviewCell;
+        AchievementOverviewCell cell = views[0] as AchievementOverviewCell;
         // Text colours are set to zero alpha before filling the cell.
         cell.desc.setColor(0, 0, 0, 0);
         cell.name.setColor(0, 0, 0, 0);

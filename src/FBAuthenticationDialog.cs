@@ -80,9 +80,7 @@ public class FBAuthDialog : ViewController, TableViewDelegate, TableViewDataSour
     public int getHeightForCellAtIndex(UnityFacade.TableView tableView, int row)
     {
         UnityFacade.View cell = cellForRow(tableView, row);
-        float f = cell.getHeight();
-        int height = (int)f;
-        return height;
+        return (int)cell.getHeight();
     }
 
     public int numberOfCells(UnityFacade.TableView tableView)
@@ -102,8 +100,7 @@ public class FBAuthDialog : ViewController, TableViewDelegate, TableViewDataSour
         if (content == null)
         {
             UnityFacade.View[] views = UISystem.loadXIB("FBAuthDialogContent.xib", null);
-            UnityFacade.View view = views[0];
-            content = view;
+            content = views[0];
 
             if (((FBAuthDialogContent) content).loginButton != null)
             {

@@ -1,6 +1,5 @@
 using ui;
 using HtmlAgilityPack;
-using ui;
 
 namespace CommonCode
 {
