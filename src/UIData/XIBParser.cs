@@ -236,8 +236,8 @@ namespace UIData
 					if (node.Attributes["key"].Value == "IBUIViewControllers") {
 						object[] _views = parseViewControllers(node);
 						if (_views != null && _views.Length > 0) {
-							foreach (object rhs in _views) {
-								views.Add(rhs);
+							foreach (object controller in _views) {
+								views.Add(controller);
 							}
 						}
 					}
@@ -600,8 +600,8 @@ namespace UIData
 						// All of these control classes share one UIToolbar type. The real class
 						// name is kept in obj.
 						UIToolbar barItem = new UIToolbar() { obj = node.Attributes["class"].Value, name = getObjectName(node.Attributes["id"].Value), id = node.Attributes["id"].Value, properties = getProperties(node)};
-						UIView prop1 = barItem;
-						enumProperties(node, ref prop1);
+						UIView prop = barItem;
+						enumProperties(node, ref prop);
 						views.Add(barItem);
 						break;
 					case "IBUIView":
@@ -1195,8 +1195,8 @@ namespace UIData
 			}else {
 				// The second argument works out to 2, so this takes the last two characters of the
 				// encoded text.
-				string key2 = _code.Substring(_code.Length-2, _code.Length - (_code.Length-2));
-				if (key2 == "AA") {
+				string lastTwoCharacters = _code.Substring(_code.Length-2, _code.Length - (_code.Length-2));
+				if (lastTwoCharacters == "AA") {
 					_code = _code.Substring(0,_code.Length -2);
 				}
 			}

@@ -55,10 +55,10 @@ namespace ui
 		/// <summary>
 		/// The first cell stored for a row is kept. Later calls for the same row do nothing.
 		/// </summary>
-		public void _cacheCell(UnityFacade.View v, int r){
-			if(cachedCells.ContainsKey(r))
+		public void _cacheCell(UnityFacade.View cell, int row){
+			if(cachedCells.ContainsKey(row))
 			{return;}
-			cachedCells.Add(r,v);
+			cachedCells.Add(row,cell);
 		}
 		
 		/// <summary>
