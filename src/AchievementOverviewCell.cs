@@ -17,7 +17,6 @@ public class AchievementOverviewCell : TableViewCell
 	
 	public static AchievementOverviewCell alloc ()
 	{
-		AchievementOverviewCell cell = new AchievementOverviewCell ();
-		return cell;
+		return new AchievementOverviewCell ();
 	}
 }

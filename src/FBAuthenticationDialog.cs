@@ -21,9 +21,7 @@ public class FBAuthDialogContent : TableViewCell
 
     public static FBAuthDialogContent alloc()
     {
-        FBAuthDialogContent content = new FBAuthDialogContent();
-
-        return content;
+        return new FBAuthDialogContent();
     }
 
 }

@@ -13,8 +13,7 @@ namespace AppCode
 		/// </summary>
 		public	new static  CALVELINButton alloc()
 		{
-			CALVELINButton	r = new CALVELINButton();
-			return r;
+			return new CALVELINButton();
 		}
 	}
 }

@@ -14,8 +14,7 @@ namespace CommonCode
 
 		public	new static  AutoresizingView alloc()
 		{
-			AutoresizingView	r = new AutoresizingView();
-			return r;
+			return new AutoresizingView();
 		}
 	}
 }

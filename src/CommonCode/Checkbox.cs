@@ -12,8 +12,7 @@ namespace CommonCode
 		/// </summary>
 		public	new static  Checkbox alloc()
 		{
-			Checkbox	r = new Checkbox();
-			return r;
+			return new Checkbox();
 		}
 		
 		/// <summary>
