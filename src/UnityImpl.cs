@@ -145,7 +145,6 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
         }
 
         ViewImpl newViewImpl = null;
-        Boolean useDefaultImpl = false;
 
         if (type == ViewTypes.TextField)
         {
@@ -158,7 +157,6 @@ public class UnityImpl : MonoBehaviour, UnityFacade.Unity
         else
         {
 			newViewImpl = Instantiate(viewDefaultPrefab);
-			useDefaultImpl = (!(type == ViewTypes.TextField) && !(type == ViewTypes.TableView));
         }
         
         if (type == ViewTypes.TextField)
