@@ -21,9 +21,7 @@ public class FBAuthDialogContent : TableViewCell
 
     public static FBAuthDialogContent alloc()
     {
-        FBAuthDialogContent content = new FBAuthDialogContent();
-
-        return content;
+        return new FBAuthDialogContent();
     }
 
 }
@@ -80,9 +78,7 @@ public class FBAuthDialog : ViewController, TableViewDelegate, TableViewDataSour
     public int getHeightForCellAtIndex(UnityFacade.TableView tableView, int row)
     {
         UnityFacade.View cell = cellForRow(tableView, row);
-        float f = cell.getHeight();
-        int height = (int)f;
-        return height;
+        return (int)cell.getHeight();
     }
 
     public int numberOfCells(UnityFacade.TableView tableView)
@@ -102,8 +98,7 @@ public class FBAuthDialog : ViewController, TableViewDelegate, TableViewDataSour
         if (content == null)
         {
             UnityFacade.View[] views = UISystem.loadXIB("FBAuthDialogContent.xib", null);
-            UnityFacade.View view = views[0];
-            content = view;
+            content = views[0];
 
             if (((FBAuthDialogContent) content).loginButton != null)
             {

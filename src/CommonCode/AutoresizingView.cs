@@ -1,6 +1,5 @@
 using ui;
 using HtmlAgilityPack;
-using ui;
 
 namespace CommonCode
 {
@@ -15,8 +14,7 @@ namespace CommonCode
 
 		public	new static  AutoresizingView alloc()
 		{
-			AutoresizingView	r = new AutoresizingView();
-			return r;
+			return new AutoresizingView();
 		}
 	}
 }
